@@ -1347,9 +1347,9 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 	void ScheduleRateUsDialog() {
 		var rateUsStatus = (RateUsStatus)PlayerPrefs.GetInt ("rate_us");
 		var suitableLevels = new string[] {"2", "5", "9", "12", "15", "18", "21", "24", "27"};
-		// A rate request is flagged only once, from Undefined, and only on the listed level ids.
-		if (rateUsStatus == RateUsStatus.Undefined && Array.IndexOf (suitableLevels, levelMap.levelID) != -1) {
-			PlayerPrefs.SetInt ("rate_us", (int)RateUsStatus.CanBeAsked);
+		// A rate request is flagged only once, from NOT_RATED, and only on the listed level ids.
+		if (rateUsStatus == RateUsStatus.NOT_RATED && Array.IndexOf (suitableLevels, levelMap.levelID) != -1) {
+			PlayerPrefs.SetInt ("rate_us", (int)RateUsStatus.SCHEDULED);
 		}
 	}
 	

@@ -9,7 +9,7 @@ public struct TutorialEvent : ICSVConvertable {
 
     private string TutorialEventTypeToString() {
         switch (type) {
-        case TutorialEventType.SwipeCommand:
+        case TutorialEventType.Turn:
             return "turn";
         case TutorialEventType.Puddle:
             return "puddle";
