@@ -42,6 +42,15 @@ namespace dialogs {
 			// Any balance change can alter which crystal packs are affordable; unsubscribed in
 			// DialogClosed.
 			Soomla.Store.StoreEvents.OnCurrencyBalanceChanged += this.OnCoinsCurrencyBalanceChanged;
+			Soomla.Store.StoreEvents.OnItemPurchased += this.OnItemPurchased;
+		}
+
+		private void OnItemPurchased (Soomla.Store.PurchasableVirtualItem item, string payload)
+		{
+			DialogManager.CreateDialog(DialogManager.DialogType.PurchaseResult, dialog => {
+					dialog.GetComponent<Dialog_PurchaseResult>().purchasedItemId = item.ItemId;
+					DialogManager.PresentDialog(dialog);
+				});
 		}
 
 		private void SetupCurrencyPackItem (UnityEngine.UI.Text countLabel, UnityEngine.UI.Button priceButton, string product_id)
@@ -106,6 +115,7 @@ namespace dialogs {
 			// Unsubscribed before the base close so the static event no longer reaches this
 			// dialog.
 			Soomla.Store.StoreEvents.OnCurrencyBalanceChanged -= this.OnCoinsCurrencyBalanceChanged;
+			Soomla.Store.StoreEvents.OnItemPurchased -= this.OnItemPurchased;
 
 			base.DialogClosed();
 		} 

@@ -210,6 +210,12 @@ namespace map
             }
         }
 
+        public void Update()
+        {
+            if (Input.GetKeyDown(KeyCode.Escape))
+                DialogManager.PresentDialog(DialogManager.DialogType.Quit);
+        }
+
         private void CreateLaserBeamForTotem(LevelEntryPoint totem)
         {
             var currentLaserBeam = Instantiate(laserBeamPrefab, Vector3.zero, Quaternion.identity) as GameObject;

@@ -1,0 +1,88 @@
+// The Map (level selection) scene, also registered as "LevelSelectionScene", and the level editor scene.
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class Scenes {
+	static void RegisterMap() {
+		Engine.RegisterScene("Map", BuildMap);
+		Engine.RegisterScene("LevelSelectionScene", BuildMap);
+	}
+
+	static void BuildMap() {
+		GameObject root = Go("Root");
+		UICamera(root);
+		GameObject beam = Prefab("Laser Beam", go => go.AddComponent<LineRenderer>());
+		GameObject canvas = Canvas("Map", root);
+		map.MapSceneScript script = canvas.AddComponent<map.MapSceneScript>();
+		script.laserBeamPrefab = beam;
+		script.elixirIcon = Spr("elixir");
+		script.backgroundImage = UI("Background", canvas, typeof(RawImage)).GetComponent<RawImage>();
+		GameObject scroll = UI("Scroll", canvas, typeof(ScrollRect));
+		script.scroller = scroll.GetComponent<ScrollRect>();
+		GameObject contents = UI("Contents", scroll);
+		script.scroller.content = contents.GetComponent<RectTransform>();
+		script.scrolledContents = contents.GetComponent<RectTransform>();
+		script.laserBeamsContainer = UI("Laser Beams", contents).GetComponent<RectTransform>();
+		for (int i = 0; i < 5; i++) {
+			string id = i.ToString();
+			GameObject entry = UI("Level " + id, contents);
+			entry.GetComponent<RectTransform>().anchoredPosition = new Vector2(300f * i, 0f);
+			map.LevelEntryPoint point;
+			if (id == "3") {
+				point = entry.AddComponent<map.LevelEntryPointBoss>();
+			} else {
+				map.LevelEntryPointTotem totem = entry.AddComponent<map.LevelEntryPointTotem>();
+				totem.crystal = Anim("Crystal", entry).GetComponent<RectTransform>();
+				totem.crystalAura = Anim("Crystal Aura", entry).GetComponent<RectTransform>();
+				point = totem;
+			}
+			point.levelID = id;
+			point.levelButton = Btn("Level Button", entry);
+			point.eyes = Go("Eyes", entry);
+			point.laserBeamStartPoint = UI("Beam Start", entry).GetComponent<RectTransform>();
+			point.laserBeamFinishPoint = UI("Beam Finish", entry).GetComponent<RectTransform>();
+		}
+		Btn("Feedback Button", canvas, script.OnSendFeedbackButtonClick);
+
+		GameObject dialogs = Canvas("Dialogs", root);
+		GameObject top = Inactive(UI("Top Panel", dialogs));
+		Btn("Shop Button", top);
+		DialogManager dm = dialogs.AddComponent<DialogManager>();
+		dm.topPanel = top;
+		dm.clearUICamera = false;
+		Btn("Shop Button", canvas, dm.OpenShop);
+		Btn("Inventory Button", canvas, dm.OpenInventory);
+	}
+
+	static void RegisterEditor() {
+		Engine.RegisterScene("LevelEditorScene", BuildEditor);
+	}
+
+	static void BuildEditor() {
+		GameObject root = Go("Root");
+		UICamera(root);
+		GameObject editor = Go("LevelEditor", root);
+		GameObject canvas = Canvas("Canvas", editor);
+		LevelEditorUI ui = editor.AddComponent<LevelEditorUI>();
+		ui.propertiesEditor = Inactive(UI("Properties Editor", canvas));
+		ui.scaleSliderRef = UI("Scale Slider", ui.propertiesEditor, typeof(Slider)).GetComponent<Slider>();
+		ui.itemsPanel = UI("Items Panel", canvas);
+		GameObject alert = Inactive(UI("Alert Window", canvas));
+		Label("Error", alert);
+		Btn("Button", alert);
+		ui.alertWindow = alert.GetComponent<RectTransform>();
+		GameObject input = Inactive(UI("Input Window", canvas));
+		Label("Message", input);
+		GameObject field = UI("InputField", input, typeof(Image), typeof(InputField));
+		Btn("OK Button", input);
+		Btn("Cancel Button", input);
+		ui.inputWindow = input.GetComponent<RectTransform>();
+		ui.levelIdLabel = Label("Level Id", canvas);
+		ui.tilesCounter = Label("Tiles Counter", canvas);
+		LevelEditor controller = editor.AddComponent<LevelEditor>();
+		controller.itemsContainer = Go("Items", editor).transform;
+		Btn("Load Button", canvas, controller.AskForLevel);
+		Btn("Run Button", canvas, controller.RunLevel);
+		ui.scaleSliderRef.onValueChanged.AddPersistentListener(controller.OnScaleSliderChanged);
+	}
+}

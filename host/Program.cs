@@ -1,0 +1,184 @@
+// The start: plays the Unity player's part. Points the engine stand-in at the data folders, opens
+// a scene (Bootstrap unless --scene), runs frames and carries out commands, one per argument or
+// standard-input line. The game's log and the answers of show/prefs/balance go to standard output.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+
+public static class Program {
+	public static int Main(string[] args) {
+		string data = Path.Combine(Path.GetTempPath(), "runner-data");
+		string scene = "Bootstrap";
+		List<string> commands = new List<string>();
+		for (int i = 0; i < args.Length; i++) {
+			switch (args[i]) {
+			case "--data": data = args[++i]; break;
+			case "--dpi": Engine.ScreenDpi = int.Parse(args[++i]); break;
+			case "--config": Scenes.configUrl = args[++i]; break;
+			case "--scene": scene = args[++i]; break;
+			default: commands.Add(args[i]); break;
+			}
+		}
+		int dpi = Engine.ScreenDpi;
+		Engine.Reset(FindProjectRoot(), Path.GetFullPath(data));
+		Engine.ScreenDpi = dpi;
+		Scenes.RegisterAll();
+		Engine.LoadScene(scene, false);
+		Engine.RunFrames(1);
+		foreach (string c in commands) {
+			Run(c);
+		}
+		if (Console.IsInputRedirected) {
+			string line;
+			while ((line = Console.ReadLine()) != null) {
+				Run(line);
+			}
+		}
+		PlayerPrefs.Save();
+		return 0;
+	}
+
+	static string FindProjectRoot() {
+		foreach (string start in new string[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory }) {
+			for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent) {
+				if (Directory.Exists(Path.Combine(d.FullName, "Assets", "Resources"))) {
+					return d.FullName;
+				}
+			}
+		}
+		throw new DirectoryNotFoundException("No Assets/Resources above " + Directory.GetCurrentDirectory());
+	}
+
+	static void Run(string line) {
+		line = line.Trim();
+		if (line.Length == 0 || line.StartsWith("#")) {
+			return;
+		}
+		string[] parts = line.Split(new char[] { ' ' }, 2);
+		string arg = parts.Length > 1 ? parts[1].Trim() : string.Empty;
+		Console.WriteLine("> " + line);
+		switch (parts[0]) {
+		case "wait": Engine.RunSeconds(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
+		case "tap": Tap(); break;
+		case "swipe": Swipe(arg); break;
+		case "click": Console.WriteLine(Engine.Click(Find(arg)) ? "clicked " + arg : "not clickable " + arg); Engine.RunFrames(1); break;
+		case "drag": Drag(arg); break;
+		case "type": Type(arg); break;
+		case "back": Engine.PressKey(KeyCode.Escape); Engine.RunFrames(1); break;
+		case "pause": Engine.SetApplicationPaused(true); Engine.RunFrames(1); break;
+		case "resume": Engine.SetApplicationPaused(false); Engine.RunFrames(1); break;
+		case "show": Show(arg); break;
+		case "prefs": Prefs(); break;
+		case "balance": Console.WriteLine(arg + " = " + Soomla.Store.StoreInventory.GetItemBalance(arg)); break;
+		case "scene": Engine.LoadScene(arg, false); Engine.RunFrames(1); break;
+		default: Console.WriteLine("unknown command: " + line); break;
+		}
+	}
+
+	static Vector2 Center { get { return new Vector2(Screen.width / 2f, Screen.height / 2f); } }
+
+	static void Tap() {
+		Engine.Touch(Center, true);
+		Engine.RunFrames(2);
+		Engine.Touch(Center, false);
+		Engine.RunFrames(1);
+	}
+
+	/// <summary>A touch moving 400 pixels across the screen over six frames.</summary>
+	static void Swipe(string dir) {
+		Vector2 d = Vector2.zero;
+		foreach (string part in dir.Split('-')) {
+			if (part == "left") d.x -= 1f;
+			else if (part == "right") d.x += 1f;
+			else if (part == "up") d.y += 1f;
+			else if (part == "down") d.y -= 1f;
+			else { Console.WriteLine("unknown direction: " + dir); return; }
+		}
+		d = d.normalized * 400f;
+		Engine.Touch(Center, true);
+		Engine.RunFrames(1);
+		for (int i = 1; i <= 6; i++) {
+			Engine.Touch(Center + d * (i / 6f), true);
+			Engine.RunFrames(1);
+		}
+		Engine.Touch(Center + d, false);
+		Engine.RunFrames(1);
+	}
+
+	static GameObject Find(string path) {
+		GameObject go = GameObject.Find(path);
+		if (go == null) {
+			Console.WriteLine("not found: " + path);
+		}
+		return go;
+	}
+
+	/// <summary>Drags the object at PATH onto the object at TARGET through the drag-and-drop handlers.</summary>
+	static void Drag(string arg) {
+		string[] p = arg.Split(new char[] { ' ' }, 2);
+		GameObject item = Find(p[0]);
+		GameObject target = p.Length > 1 ? Find(p[1]) : null;
+		if (item == null || target == null) {
+			return;
+		}
+		PointerEventData e = new PointerEventData(null);
+		e.pointerDrag = item;
+		e.position = Center;
+		foreach (IBeginDragHandler h in item.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(e);
+		Engine.RunFrames(1);
+		e.position = target.transform.position;
+		foreach (IDragHandler h in item.GetComponents<IDragHandler>()) h.OnDrag(e);
+		Engine.RunFrames(1);
+		foreach (IDropHandler h in target.GetComponents<IDropHandler>()) h.OnDrop(e);
+		foreach (IEndDragHandler h in item.GetComponents<IEndDragHandler>()) h.OnEndDrag(e);
+		Engine.RunFrames(1);
+	}
+
+	static void Type(string arg) {
+		string[] p = arg.Split(new char[] { ' ' }, 2);
+		GameObject go = Find(p[0]);
+		if (go == null) {
+			return;
+		}
+		InputField field = go.GetComponent<InputField>();
+		field.text = p.Length > 1 ? p[1] : string.Empty;
+		field.onEndEdit.Invoke(field.text);
+		Engine.RunFrames(1);
+	}
+
+	static void Show(string path) {
+		GameObject go = Find(path);
+		if (go == null) {
+			return;
+		}
+		string s = path + ": active=" + go.activeInHierarchy;
+		Text text = go.GetComponent<Text>() ?? go.GetComponentInChildren<Text>();
+		if (text != null) s += " text=\"" + text.text + "\"";
+		Selectable sel = go.GetComponent<Selectable>();
+		if (sel != null) s += " interactable=" + sel.interactable;
+		Image img = go.GetComponent<Image>();
+		if (img != null) s += " fill=" + img.fillAmount;
+		Toggle toggle = go.GetComponent<Toggle>();
+		if (toggle != null) s += " toggle=" + toggle.isOn;
+		Console.WriteLine(s);
+	}
+
+	static void Prefs() {
+		PlayerPrefs.Save();
+		string file = Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
+		if (!File.Exists(file)) {
+			Console.WriteLine("(no prefs)");
+			return;
+		}
+		Dictionary<string, string[]> all = JsonSerializer.Deserialize<Dictionary<string, string[]>>(File.ReadAllText(file));
+		List<string> keys = new List<string>(all.Keys);
+		keys.Sort(StringComparer.Ordinal);
+		foreach (string k in keys) {
+			Console.WriteLine(k + " = " + string.Join(" ", all[k]));
+		}
+	}
+}

@@ -1,0 +1,50 @@
+// Stand-in of the Unity engine for headless runs: Texture, Texture2D (RGBA32 pixels kept in memory), Sprite.
+namespace UnityEngine
+{
+	public partial class Texture : Object
+	{
+		public virtual int width { get; set; }
+		public virtual int height { get; set; }
+	}
+
+	public partial class Texture2D : Texture
+	{
+		Color32[] pixels;
+
+		public Texture2D(int width, int height)
+		{
+			this.width = width;
+			this.height = height;
+			pixels = new Color32[width * height];
+		}
+
+		public void SetPixel(int x, int y, Color color)
+		{
+			if (x < 0 || y < 0 || x >= width || y >= height) return;
+			pixels[y * width + x] = color;
+		}
+
+		public Color GetPixel(int x, int y)
+		{
+			x = Mathf.Clamp(x, 0, width - 1);
+			y = Mathf.Clamp(y, 0, height - 1);
+			return pixels[y * width + x];
+		}
+
+		// Uploads to the graphics card in Unity; the pixels already live in memory here.
+		public void Apply() { }
+	}
+
+	public partial class Sprite : Object
+	{
+		public Texture2D texture { get; private set; }
+		public Rect rect { get; private set; }
+		public Vector2 pivot { get; private set; }
+
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
+		{
+			// Unity's pivot argument is normalized; the property is in pixels.
+			return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height) };
+		}
+	}
+}

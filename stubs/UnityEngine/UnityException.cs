@@ -1,0 +1,12 @@
+// Stand-in of the Unity engine for headless runs: UnityEngine.UnityException.
+using System;
+
+namespace UnityEngine
+{
+	public partial class UnityException : Exception
+	{
+		public UnityException() : base("A Unity Runtime error occurred!") { }
+		public UnityException(string message) : base(message) { }
+		public UnityException(string message, Exception innerException) : base(message, innerException) { }
+	}
+}
