@@ -1,6 +1,8 @@
 // The start: plays the Unity player's part. Points the engine stand-in at the data folders, opens
 // a scene (Bootstrap unless --scene), runs frames and carries out commands, one per argument or
 // standard-input line. The game's log and the answers of show/prefs/balance go to standard output.
+// Options: --data DIR (persistent data), --dpi N, --config URL, --scene NAME, --root DIR (the folder
+// holding Assets/; by default the project root found above the working or program folder).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,6 +15,7 @@ public static class Program {
 	public static int Main(string[] args) {
 		string data = Path.Combine(Path.GetTempPath(), "runner-data");
 		string scene = "Bootstrap";
+		string root = null;
 		List<string> commands = new List<string>();
 		for (int i = 0; i < args.Length; i++) {
 			switch (args[i]) {
@@ -20,11 +23,12 @@ public static class Program {
 			case "--dpi": Engine.ScreenDpi = int.Parse(args[++i]); break;
 			case "--config": Scenes.configUrl = args[++i]; break;
 			case "--scene": scene = args[++i]; break;
+			case "--root": root = Path.GetFullPath(args[++i]); break;
 			default: commands.Add(args[i]); break;
 			}
 		}
 		int dpi = Engine.ScreenDpi;
-		Engine.Reset(FindProjectRoot(), Path.GetFullPath(data));
+		Engine.Reset(root ?? FindProjectRoot(), Path.GetFullPath(data));
 		Engine.ScreenDpi = dpi;
 		Scenes.RegisterAll();
 		Engine.LoadScene(scene, false);
@@ -161,7 +165,7 @@ public static class Program {
 		Selectable sel = go.GetComponent<Selectable>();
 		if (sel != null) s += " interactable=" + sel.interactable;
 		Image img = go.GetComponent<Image>();
-		if (img != null) s += " fill=" + img.fillAmount;
+		if (img != null) s += " fill=" + img.fillAmount + " alpha=" + img.color.a;
 		Toggle toggle = go.GetComponent<Toggle>();
 		if (toggle != null) s += " toggle=" + toggle.isOn;
 		Console.WriteLine(s);

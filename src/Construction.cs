@@ -221,18 +221,46 @@ public class Door : Construction {
     }
     public int id { get; private set; }
     public bool closed { get; private set; }
+
+    protected override List<string> csv_args_list {
+        get {
+            List<string> args = base.csv_args_list;
+            args.Add("id=" + id.ToString());
+            if (!closed) {
+                args.Add("opened");
+            }
+            return args;
+        }
+    }
 }
 public class DoorOpeningButton : Construction {
     public DoorOpeningButton(int x, int y, int floor, int r, int doorId) : base(ConstructionObject.DoorOpeningButton, x, y, floor, r) {
         this.doorId = doorId;
     }
     public int doorId { get; private set; }
+
+    protected override List<string> csv_args_list {
+        get {
+            List<string> args = base.csv_args_list;
+            args.Add("doorid=" + doorId.ToString());
+            return args;
+        }
+    }
 }
 public class DoorClosingButton : Construction {
     public DoorClosingButton(int x, int y, int floor, int r, int doorId) : base(ConstructionObject.DoorClosingButton, x, y, floor, r) {
         this.doorId = doorId;
     }
     public int doorId { get; private set; }
+
+    protected override List<string> csv_args_list {
+        get {
+            List<string> args = base.csv_args_list;
+            args.Add("doorid=" + doorId.ToString());
+            args.Add("action=close");
+            return args;
+        }
+    }
 }
 public class Storm : Construction {
     public Storm(int x, int y, int floor, MovementDirection direction, int distance) : base(ConstructionObject.Storm, x, y, floor, 0) {
@@ -241,10 +269,27 @@ public class Storm : Construction {
     }
     public MovementDirection direction;
     public int distance;
+
+    protected override List<string> csv_args_list {
+        get {
+            List<string> args = base.csv_args_list;
+            args.Add("direction=" + direction.asString());
+            args.Add("distance=" + distance.ToString());
+            return args;
+        }
+    }
 }
 public class Hide : Construction {
     public Hide(int x, int y, int floor, int group) : base(ConstructionObject.Hide, x, y, floor, 0) {
         this.group = group;
     }
     public int group;
+
+    protected override List<string> csv_args_list {
+        get {
+            List<string> args = base.csv_args_list;
+            args.Add("group=" + group.ToString());
+            return args;
+        }
+    }
 }

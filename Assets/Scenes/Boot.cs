@@ -21,7 +21,7 @@ public static partial class Scenes {
 		b.progressText = Label("Progress Text", canvas, "0.00%");
 		b.progressFiller = Img("Progress Filler", canvas);
 		GameObject error = Inactive(UI("Error Panel", canvas, typeof(Image)));
-		Label("Text", error, "Loading error", "loading_error");
+		Label("Text", error, "Loading error");
 		b.errorPanel = error.GetComponent<RectTransform>();
 	}
 

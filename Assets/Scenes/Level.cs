@@ -34,8 +34,13 @@ public static partial class Scenes {
 		level.levelNumberLabel = Label("Level Number", top);
 
 		GameObject progress = UI("Progress Panel", game);
-		progress.AddComponent<GameUI.ProgressPanelScript>();
-		level.progressPanel = progress.GetComponent<GameUI.ProgressPanelScript>();
+		GameUI.ProgressPanelScript bar = progress.AddComponent<GameUI.ProgressPanelScript>();
+		bar.fillImage = Img("Fill", progress);
+		bar.totemIconPrefab = Prefab("Totem Icon", go => { go.AddComponent<RectTransform>(); go.AddComponent<Image>(); });
+		bar.inactiveTotemSprite = Spr("totem_inactive");
+		bar.activeTotemSprite = Spr("totem_active");
+		bar.purchasedTotemSprite = Spr("totem_purchased");
+		level.progressPanel = bar;
 		GameObject bosses = UI("Killed Bosses Panel", game);
 		Label("Counter", bosses, "0/0");
 		level.killedBossesProgressPanel = bosses;

@@ -105,6 +105,7 @@ namespace UnityEngine
 				return m_Transform.ReplaceWith((Transform)Activator.CreateInstance(componentType, true));
 			}
 			Component c = (Component)Activator.CreateInstance(componentType, true);
+			SerializedDefaults.Fill(c);
 			c.m_GameObject = this;
 			m_Components.Add(c);
 			World.Register(c);
