@@ -57,7 +57,7 @@ public static class Program {
 		throw new DirectoryNotFoundException("No Assets/Resources above " + Directory.GetCurrentDirectory());
 	}
 
-	static void Run(string line) {
+	public static void Run(string line) {
 		line = line.Trim();
 		if (line.Length == 0 || line.StartsWith("#")) {
 			return;
@@ -65,18 +65,26 @@ public static class Program {
 		string[] parts = line.Split(new char[] { ' ' }, 2);
 		string arg = parts.Length > 1 ? parts[1].Trim() : string.Empty;
 		Console.WriteLine("> " + line);
-		switch (parts[0]) {
+		try {
+			Command(parts[0], arg, line);
+		} catch (Exception e) {
+			Console.WriteLine("error: " + e.Message);
+		}
+	}
+
+	static void Command(string name, string arg, string line) {
+		switch (name) {
 		case "wait": Engine.RunSeconds(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
 		case "tap": Tap(); break;
 		case "swipe": Swipe(arg); break;
-		case "click": Console.WriteLine(Engine.Click(Find(arg)) ? "clicked " + arg : "not clickable " + arg); Engine.RunFrames(1); break;
+		case "click": Click(arg); break;
 		case "drag": Drag(arg); break;
 		case "type": Type(arg); break;
 		case "back": Engine.PressKey(KeyCode.Escape); Engine.RunFrames(1); break;
 		case "pause": Engine.SetApplicationPaused(true); Engine.RunFrames(1); break;
 		case "resume": Engine.SetApplicationPaused(false); Engine.RunFrames(1); break;
 		case "show": Show(arg); break;
-		case "prefs": Prefs(); break;
+		case "prefs": if (arg.Length > 0) SetPref(arg.Split(' ')); else Prefs(); break;
 		case "balance": Console.WriteLine(arg + " = " + Soomla.Store.StoreInventory.GetItemBalance(arg)); break;
 		case "scene": Engine.LoadScene(arg, false); Engine.RunFrames(1); break;
 		default: Console.WriteLine("unknown command: " + line); break;
@@ -113,10 +121,34 @@ public static class Program {
 		Engine.RunFrames(1);
 	}
 
-	static GameObject Find(string path) {
-		GameObject go = GameObject.Find(path);
+	/// <summary>A touch on the button at PATH; without such an object, on the GUI.Button labelled PATH.</summary>
+	static void Click(string path) {
+		GameObject go = Lookup(path);
+		if (go != null) {
+			Console.WriteLine(Engine.Click(go) ? "clicked " + path : "not clickable " + path);
+		} else {
+			Engine.ClickGUI(path);
+			Console.WriteLine("GUI button " + path);
+		}
+		Engine.RunFrames(1);
+	}
+
+	public static GameObject Find(string path) {
+		GameObject go = Lookup(path);
 		if (go == null) {
 			Console.WriteLine("not found: " + path);
+		}
+		return go;
+	}
+
+	static GameObject Lookup(string path) {
+		GameObject go = GameObject.Find(path);
+		int slash = path.IndexOf('/');
+		if (go == null && slash > 0) {
+			// Transform.Find also reaches inactive objects under an active root.
+			GameObject root = GameObject.Find(path.Substring(0, slash));
+			Transform t = root == null ? null : root.transform.Find(path.Substring(slash + 1));
+			go = t == null ? null : t.gameObject;
 		}
 		return go;
 	}
@@ -160,15 +192,33 @@ public static class Program {
 			return;
 		}
 		string s = path + ": active=" + go.activeInHierarchy;
+		s += go.transform is RectTransform ? " localPosition=" + go.transform.localPosition : " position=" + go.transform.position;
 		Text text = go.GetComponent<Text>() ?? go.GetComponentInChildren<Text>();
 		if (text != null) s += " text=\"" + text.text + "\"";
 		Selectable sel = go.GetComponent<Selectable>();
 		if (sel != null) s += " interactable=" + sel.interactable;
 		Image img = go.GetComponent<Image>();
 		if (img != null) s += " fill=" + img.fillAmount + " alpha=" + img.color.a;
+		Renderer renderer = go.GetComponent<Renderer>();
+		if (renderer != null) s += " rendered=" + renderer.enabled;
+		LineRenderer line = go.GetComponent<LineRenderer>();
+		if (line != null) s += " line=" + line.GetPosition(0) + "-" + line.GetPosition(line.positionCount - 1);
 		Toggle toggle = go.GetComponent<Toggle>();
 		if (toggle != null) s += " toggle=" + toggle.isOn;
+		if (go.transform.childCount > 0) {
+			List<string> names = new List<string>();
+			foreach (Transform c in go.transform) names.Add(c.name);
+			s += " children=[" + string.Join(", ", names) + "]";
+		}
 		Console.WriteLine(s);
+	}
+
+	/// <summary>"prefs KEY int|float|string VALUE" sets a pref, e.g. to start a job from a given state.</summary>
+	static void SetPref(string[] p) {
+		if (p[1] == "int") PlayerPrefs.SetInt(p[0], int.Parse(p[2]));
+		else if (p[1] == "float") PlayerPrefs.SetFloat(p[0], float.Parse(p[2], System.Globalization.CultureInfo.InvariantCulture));
+		else PlayerPrefs.SetString(p[0], p[2]);
+		PlayerPrefs.Save();
 	}
 
 	static void Prefs() {
@@ -182,7 +232,20 @@ public static class Program {
 		List<string> keys = new List<string>(all.Keys);
 		keys.Sort(StringComparer.Ordinal);
 		foreach (string k in keys) {
-			Console.WriteLine(k + " = " + string.Join(" ", all[k]));
+			Console.WriteLine(k + " = " + (Decoded(all[k]) ?? string.Join(" ", all[k])));
+		}
+	}
+
+	/// <summary>The game keeps objects in prefs as base64 BinaryFormatter strings: these are shown as JSON.</summary>
+	static string Decoded(string[] value) {
+		if (value.Length < 2 || value[0] != "string" || !value[1].StartsWith("AAEAAAD/////")) {
+			return null;
+		}
+		using (MemoryStream m = new MemoryStream(Convert.FromBase64String(value[1]))) {
+#pragma warning disable SYSLIB0011
+			object o = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(m);
+#pragma warning restore SYSLIB0011
+			return o.GetType().Name + " " + JsonSerializer.Serialize(o, new JsonSerializerOptions { IncludeFields = true });
 		}
 	}
 }

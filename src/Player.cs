@@ -240,15 +240,13 @@ public class Player : WalkerScript {
 	}
 
 	/// <summary>
-	/// Backward fireballs hit only monsters; on boss levels the gun is always loaded.
+	/// Backward fireballs hit only monsters.
 	/// </summary>
 	public void ShootBackward () {
 		if (dead) {
 			return;
 		}
-		if (LevelScript.levelMap.bosses != null || UseBoost(Boost.Type.Fire)) {
-			Shoot(direction.opposite(), true);
-		}
+		Shoot(direction.opposite(), true);
 	}
 
 	private void Shoot (MovementDirection d, bool backward) {

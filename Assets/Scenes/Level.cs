@@ -56,6 +56,9 @@ public static partial class Scenes {
 
 		GameObject tutorial = UI("Tutorial", game);
 		level.tutorial = tutorial.AddComponent<Tutorial>();
+		level.tutorial.label = Inactive(Label("Text", tutorial).gameObject).GetComponent<Text>();
+		level.tutorial.swipeHand = Inactive(UI("Swipe Hand", tutorial, typeof(Image)));
+		level.tutorial.tapHand = Inactive(UI("Tap Hand", tutorial, typeof(Image)));
 		level.tutorialArrowAnimationPrefab = Prefab("Tutorial Arrow", go => Anim("Arrow", go, false));
 		level.tutorialTapAnimationPrefab = Prefab("Tutorial Tap", go => Anim("Tap", go, false));
 

@@ -4,12 +4,13 @@ using UnityEngine.UI;
 
 public static partial class Scenes {
 	static void RegisterMap() {
-		Engine.RegisterScene("Map", BuildMap);
-		Engine.RegisterScene("LevelSelectionScene", BuildMap);
+		Engine.RegisterScene("Map", () => BuildMap(Go("Root")));
+		// Loaded additively over the Level (its home button): the map joins the Level's Root, so
+		// the next scene switch, which destroys "Root", removes both.
+		Engine.RegisterScene("LevelSelectionScene", () => BuildMap(GameObject.Find("Root") ?? Go("Root")));
 	}
 
-	static void BuildMap() {
-		GameObject root = Go("Root");
+	static void BuildMap(GameObject root) {
 		UICamera(root);
 		GameObject beam = Prefab("Laser Beam", go => go.AddComponent<LineRenderer>());
 		GameObject canvas = Canvas("Map", root);
@@ -26,7 +27,7 @@ public static partial class Scenes {
 		for (int i = 0; i < 5; i++) {
 			string id = i.ToString();
 			GameObject entry = UI("Level " + id, contents);
-			entry.GetComponent<RectTransform>().anchoredPosition = new Vector2(300f * i, 0f);
+			entry.GetComponent<RectTransform>().anchoredPosition = new Vector2(1000f * i, 0f);
 			map.LevelEntryPoint point;
 			if (id == "3") {
 				point = entry.AddComponent<map.LevelEntryPointBoss>();
