@@ -55,7 +55,10 @@ public static partial class Scenes {
 			d.equipementSlots = new RectTransform[3];
 			for (int i = 0; i < 3; i++) {
 				GameObject slot = UI("Equipment Slot " + i, w, typeof(Image));
-				slot.AddComponent<Dropable>();
+				Dropable drop = slot.AddComponent<Dropable>();
+				drop.areaID = i;
+				drop.onDragableItemDropped.AddPersistentListener(d.OnDragableItemDrop);
+				drop.onDragableItemRemoved.AddPersistentListener(d.OnDragableItemRemoved);
 				d.equipementSlots[i] = slot.GetComponent<RectTransform>();
 			}
 			d.raycastBlocker = Inactive(UI("Raycast Blocker", w, typeof(Image))).AddComponent<RaycastBlocker>();
@@ -76,6 +79,7 @@ public static partial class Scenes {
 				go.AddComponent<RectTransform>();
 				go.AddComponent<Image>();
 				go.AddComponent<Button>();
+				go.AddComponent<CanvasGroup>();
 				go.AddComponent<Dragable>();
 				go.AddComponent<InventoryItem>();
 			});

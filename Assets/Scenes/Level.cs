@@ -53,6 +53,8 @@ public static partial class Scenes {
 		boostScript.stripeImage = Inactive(Img("Stripe", boostPanel).gameObject).GetComponent<Image>();
 		boostScript.elixirAnimation = BoostAnimationPrefab("Elixir Animation");
 		Img("BoostAppliedIcon", game);
+		GameObject waves = UI("Monster Appearance Waves", game);
+		waves.AddComponent<GameUI.MonsterAppearanceWavesScript>().waves = Inactive(Img("Waves", waves).gameObject);
 
 		GameObject tutorial = UI("Tutorial", game);
 		level.tutorial = tutorial.AddComponent<Tutorial>();
@@ -105,7 +107,9 @@ public static partial class Scenes {
 			go.AddComponent<Animator>();
 			Box(go, new Vector3(0f, 0.5f, 0f), new Vector3(0.3f, 1f, 0.3f));
 			go.AddComponent<Rigidbody>().isKinematic = true;
-			go.AddComponent<Player>().fireballPrefab = fireball;
+			Player player = go.AddComponent<Player>();
+			player.fireballPrefab = fireball;
+			player.speed = 2f;
 			Go("Model", go, typeof(MeshRenderer));
 		});
 		l.monsterPrefab = MonsterPrefab();

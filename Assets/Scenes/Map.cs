@@ -27,6 +27,7 @@ public static partial class Scenes {
 		for (int i = 0; i < 5; i++) {
 			string id = i.ToString();
 			GameObject entry = UI("Level " + id, contents);
+			// 1000 apart: a level beyond half the screen width (level 1 on) makes the map scroll to it.
 			entry.GetComponent<RectTransform>().anchoredPosition = new Vector2(1000f * i, 0f);
 			map.LevelEntryPoint point;
 			if (id == "3") {
