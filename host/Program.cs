@@ -155,10 +155,14 @@ public static class Program {
 
 	/// <summary>Drags the object at PATH onto the object at TARGET through the drag-and-drop handlers.</summary>
 	static void Drag(string arg) {
-		string[] p = arg.Split(new char[] { ' ' }, 2);
-		GameObject item = Find(p[0]);
-		GameObject target = p.Length > 1 ? Find(p[1]) : null;
+		// Paths may hold spaces: the split is the first space where both sides name an object.
+		GameObject item = null, target = null;
+		for (int i = arg.IndexOf(' '); i > 0 && target == null; i = arg.IndexOf(' ', i + 1)) {
+			item = Lookup(arg.Substring(0, i));
+			target = item == null ? null : Lookup(arg.Substring(i + 1));
+		}
 		if (item == null || target == null) {
+			Console.WriteLine("not found: " + arg);
 			return;
 		}
 		PointerEventData e = new PointerEventData(null);
@@ -174,14 +178,19 @@ public static class Program {
 		Engine.RunFrames(1);
 	}
 
+	/// <summary>"type PATH TEXT": PATH may hold spaces; it is the longest start of the argument that names an object.</summary>
 	static void Type(string arg) {
-		string[] p = arg.Split(new char[] { ' ' }, 2);
-		GameObject go = Find(p[0]);
+		int cut = arg.Length;
+		GameObject go = Lookup(arg);
+		while (go == null && (cut = arg.LastIndexOf(' ', cut - 1)) > 0) {
+			go = Lookup(arg.Substring(0, cut));
+		}
 		if (go == null) {
+			Find(arg);
 			return;
 		}
 		InputField field = go.GetComponent<InputField>();
-		field.text = p.Length > 1 ? p[1] : string.Empty;
+		field.text = cut < arg.Length ? arg.Substring(cut + 1) : string.Empty;
 		field.onEndEdit.Invoke(field.text);
 		Engine.RunFrames(1);
 	}

@@ -54,6 +54,10 @@ public class Construction : ICSVConvertable {
                 {
                     return "hole";
                 }
+            case ConstructionObject.Water:
+                {
+                    return "water";
+                }
             case ConstructionObject.Stairway:
                 {
                     return "stairway";
@@ -75,10 +79,11 @@ public class Construction : ICSVConvertable {
                     return "door";
                 }
             case ConstructionObject.DoorOpeningButton:
+            case ConstructionObject.DoorClosingButton:
                 {
                     return "button";
                 }
-            case ConstructionObject.DoorClosingButton:
+            case ConstructionObject.Storm:
                 {
                     return "storm";
                 }

@@ -401,11 +401,11 @@ public class LevelMap {
 			if (c == '(') {
 				if (params_opened) {
 					handler ("Unexpected '('", null, true);
-					break;
+					return;
 				}
 				if (obj_name == string.Empty) {
 					handler ("Unexpected '(': obect name is missing", null, true);
-					break;
+					return;
 				}
 				params_opened = true;
 				current_param = string.Empty;
@@ -414,7 +414,7 @@ public class LevelMap {
 			if (c == ')') {
 				if (!params_opened) {
 					handler ("Unexpected ')'", null, true);
-					break;
+					return;
 				}
 				if (current_param != string.Empty) {
 					current_params.Add (current_param);

@@ -317,6 +317,11 @@ public class Player : WalkerScript {
 		}
 		MonsterBase monster = other.GetComponentInParent<MonsterBase>();
 		if (monster != null) {
+			// A monster put on his very spot with him (after a magic platform ride) has not
+			// caught up with him; only one running into him does.
+			if (Vector3.Distance(monster.transform.position, transform.position) < 0.1f) {
+				return;
+			}
 			if (UseBoost(Boost.Type.Ice)) {
 				monster.Freeze();
 				return;

@@ -15,8 +15,13 @@ public abstract class GameTest : IDisposable {
 	protected readonly string data;
 
 	protected GameTest() {
-		RestoreStatics();
 		data = Path.Combine(Path.GetTempPath(), "runner-tests", Guid.NewGuid().ToString("N"));
+		Restart();
+	}
+
+	/// <summary>A new process over the same persistent data: statics as at start, a fresh world.</summary>
+	protected void Restart() {
+		RestoreStatics();
 		Engine.Reset(Root, data);
 		Scenes.configUrl = string.Empty;
 		Scenes.RegisterAll();

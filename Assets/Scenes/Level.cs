@@ -3,9 +3,18 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public static partial class Scenes {
+	/// <summary>
+	/// Set once the editor-mode variant was opened: as in a Unity build whose Level scene has
+	/// levelEditorMode ticked, later "Level" loads (its Reload button) stay in editor mode.
+	/// </summary>
+	static bool levelEditorModeBuild;
+
 	static void RegisterLevel() {
-		Engine.RegisterScene("Level", () => BuildLevel(false));
-		Engine.RegisterScene("LevelEditorMode", () => BuildLevel(true));
+		Engine.RegisterScene("Level", () => BuildLevel(levelEditorModeBuild));
+		Engine.RegisterScene("LevelEditorMode", () => {
+			levelEditorModeBuild = true;
+			BuildLevel(true);
+		});
 	}
 
 	static void BuildLevel(bool editorMode) {
@@ -47,6 +56,7 @@ public static partial class Scenes {
 
 		GameObject boostPanel = UI("Boost Animation Panel", game);
 		BoostApplicationPanelScript boostScript = boostPanel.AddComponent<BoostApplicationPanelScript>();
+		level.boostAnimationPanel = boostScript;
 		boostScript.backgroundAnimator = Anim("Background", boostPanel);
 		UI("Panel", boostScript.backgroundAnimator.gameObject);
 		boostScript.backgroundAnimator.gameObject.SetActive(false);
@@ -89,7 +99,11 @@ public static partial class Scenes {
 		GameObject parts = FxPrefab("Bamboo Parts");
 		GameObject dust = FxPrefab("Bamboo Dust");
 		GameObject bushFire = FxPrefab("Bush Fire");
-		GameObject plop = FxPrefab("Plop Birth FX");
+		GameObject plop = Prefab("Plop Birth FX", go => {
+			go.AddComponent<ParticleSystem>();
+			go.AddComponent<Animator>();
+			Fx("plop_drop", go);
+		});
 		l.tilePrefabWood = TilePrefab("Tile Wood");
 		l.tilePrefabWoodCorner = TilePrefab("Tile Wood Corner");
 		l.tilePrefabBamboo = TilePrefab("Tile Bamboo");
@@ -131,6 +145,7 @@ public static partial class Scenes {
 		l.mainCameraPrefab = Prefab("Main Camera", go => {
 			go.AddComponent<Camera>().fieldOfView = 50f;
 			go.AddComponent<Animator>().enabled = false;
+			go.AddComponent<Shaker>();
 			SuperCoolCamera c = go.AddComponent<SuperCoolCamera>();
 			c.switchingDuration = 1f;
 			c.distanceInBackMode = 5f;
@@ -300,17 +315,28 @@ public static partial class Scenes {
 	}
 
 	static void MonsterParts(GameObject go, MonsterBase m) {
+		// Backward fireballs hit only objects tagged Monster.
+		go.tag = "Monster";
 		go.AddComponent<Animator>();
 		Box(go, new Vector3(0f, 0.5f, 0f), new Vector3(0.4f, 1f, 0.4f));
 		go.AddComponent<Rigidbody>().isKinematic = true;
 		m.smallModel = Go("Small Model", go, typeof(MeshRenderer));
 		m.bigModel = Inactive(Go("Big Model", go, typeof(MeshRenderer)));
 		Go("polySurface17", go, typeof(MeshRenderer));
-		m.blinkingAnimatedTexture = Go("Blinking", go).AddComponent<AnimatedTexture>();
-		m.monsterFreezeAnimatedTexture = Go("Freeze", go).AddComponent<AnimatedTexture>();
+		// Blinking (grown) and freezing swap the body's material for an animated one.
+		m.blinkingAnimatedTexture = BodyTexture("Blinking", go);
+		m.monsterFreezeAnimatedTexture = BodyTexture("Freeze", go);
 		m.unfreezeFXPrefab = unfreezeFx;
 		m.birthFXPrefab = birthFx;
 		m.deathFXPrefab = deathFx;
+	}
+
+	static AnimatedTexture BodyTexture(string name, GameObject monster) {
+		AnimatedTexture t = Go(name, monster).AddComponent<AnimatedTexture>();
+		t.animatedTextureRenderer = monster.transform.Find("polySurface17").GetComponent<Renderer>();
+		t.animatedTextureMaterial = new Material(Shader.Find(name));
+		t.repeat = true;
+		return t;
 	}
 
 	/// <summary>A boost or elixir animation shown by the boost application panel.</summary>

@@ -68,6 +68,8 @@ public static partial class Scenes {
 		LevelEditorUI ui = editor.AddComponent<LevelEditorUI>();
 		ui.propertiesEditor = Inactive(UI("Properties Editor", canvas));
 		ui.scaleSliderRef = UI("Scale Slider", ui.propertiesEditor, typeof(Slider)).GetComponent<Slider>();
+		ui.scaleSliderRef.minValue = 0.1f;
+		ui.scaleSliderRef.maxValue = 3f;
 		ui.itemsPanel = UI("Items Panel", canvas);
 		GameObject alert = Inactive(UI("Alert Window", canvas));
 		Label("Error", alert);

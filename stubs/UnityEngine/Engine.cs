@@ -159,11 +159,18 @@ namespace UnityEngine
 			Input.QueueKey(key);
 		}
 
-		// A touch on a UI Button: its onClick runs when it is active and interactable.
+		// A touch on a UI Button (its onClick runs when it is active and interactable) or a Toggle (flips it).
 		public static bool Click(GameObject buttonObject)
 		{
 			if (buttonObject == null || !buttonObject.activeInHierarchy) return false;
 			Button button = buttonObject.GetComponent<Button>();
+			Toggle toggle = buttonObject.GetComponent<Toggle>();
+			if (button == null && toggle != null) {
+				// A touch on a toggle flips it.
+				if (!toggle.IsActive() || !toggle.IsInteractable()) return false;
+				toggle.OnPointerClick(null);
+				return true;
+			}
 			if (button == null || !button.isActiveAndEnabled || !button.IsInteractable()) return false;
 			button.onClick.Invoke();
 			return true;

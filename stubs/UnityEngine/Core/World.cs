@@ -33,6 +33,12 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
+			// The old world's objects read as destroyed (== null), so no singleton outlives it.
+			foreach (GameObject go in s_Objects)
+			{
+				go.m_Destroyed = true;
+				foreach (Component c in go.m_Components) c.m_Destroyed = true;
+			}
 			s_Objects = new List<GameObject>();
 			s_Behaviours = new List<MonoBehaviour>();
 			s_Colliders = new List<Collider>();

@@ -1,0 +1,78 @@
+// Jobs 2 (config: crystals gift, coin limits, update check) and 3 (localization), through the Preloader and Level.
+using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class ConfigTests : GameTest {
+	/// <summary>A config server folder: versions.json, and update 1.1 or 1.10 giving level 0 with only two coins.</summary>
+	string ConfigFolder(string appKey, string update) {
+		string cfg = Path.Combine(data, "cfg");
+		string levels = Path.Combine(cfg, "updates", update, "levels");
+		Directory.CreateDirectory(levels);
+		File.WriteAllText(Path.Combine(cfg, "versions.json"), "{\"version\":1,\"" + appKey + "\":\"" + update + "\"}");
+		File.WriteAllText(Path.Combine(cfg, "updates", update, "levels.csv"), "0");
+		string level = File.ReadAllText(Path.Combine(Root, "Assets", "Resources", "levels", "level_0.csv"));
+		int third = level.IndexOf("; coin", level.IndexOf("; coin", level.IndexOf("; coin") + 1) + 1);
+		File.WriteAllText(Path.Combine(levels, "level_0.csv"), level.Substring(0, third) + level.Substring(third).Replace("; coin", ""));
+		return "file://" + cfg;
+	}
+
+	string UpdatedLevel {
+		get { return Path.Combine(data, "data", "levels", "level_0.csv"); }
+	}
+
+	void Boot() {
+		Open("Bootstrap");
+		Assert.True(RunUntil(() => GameObject.Find("Root/Canvas/Game Button") != null, 3));
+		Engine.RunFrames(1);
+	}
+
+	/// <summary>Starts level 0 from the Preloader and answers its coin placeholders.</summary>
+	int StartLevel0() {
+		Do("wait 1", "click Root/Canvas/Game Button");
+		Assert.True(RunUntil(() => PlayerPrefs.HasKey("level_prefs_0"), 3));
+		return GameSettings.settings.LoadLevelPreferences("0").savedAvailableCoinPlaceholders.Count;
+	}
+
+	[Fact]
+	public void Job2_FirstStartGivesCrystalsAndUpdateReplacesLevel() {
+		Scenes.configUrl = ConfigFolder("1.0", "1.1");
+		Boot();
+		Assert.Equal(2, StartLevel0());
+		Assert.Equal(5, Soomla.Store.StoreInventory.GetItemBalance("crystals"));
+		Assert.Equal(1, PlayerPrefs.GetInt("started"));
+		Assert.Equal("1.1", PlayerPrefs.GetString("settings_latestUpdateVersion"));
+		Assert.True(File.Exists(UpdatedLevel));
+	}
+
+	[Theory]
+	[InlineData(null, "1.0", "1.1", true)]
+	[InlineData("1.9", "1.0", "1.10", true)]
+	[InlineData("1.1", "1.0", "1.1", false)]
+	[InlineData(null, "2.0", "1.1", false)]
+	public void Config_UpdateTakesOnlyANewerVersionForThisApp(string latest, string appKey, string update, bool applied) {
+		if (latest != null) PlayerPrefs.SetString("settings_latestUpdateVersion", latest);
+		Scenes.configUrl = ConfigFolder(appKey, update);
+		Boot();
+		Assert.Equal(applied ? 2 : 4, StartLevel0());
+		Assert.Equal(applied, File.Exists(UpdatedLevel));
+	}
+
+	[Fact]
+	public void Config_CoinLimitsFromPersistentCapacityFile() {
+		Directory.CreateDirectory(Path.Combine(data, "data"));
+		File.WriteAllText(Path.Combine(data, "data", "capacity.csv"), "0,10,3\n1,10,5\n");
+		Boot();
+		Assert.Equal(3, StartLevel0());
+	}
+
+	[Fact]
+	public void Job3_LanguageTableFillsLabelsAndDialogs() {
+		Boot();
+		Assert.Equal("Игра", Find("Root/Canvas/Game Button/Text").GetComponent<Text>().text);
+		StartLevel0();
+		Do("wait 1", "click Root/UI/Game/Top Panel/Pause Button", "wait 0.2");
+		Assert.Equal("Пауза", Find("Root/UI/Dialogs/Dialog_PausedGame(Clone)/Window/Title").GetComponent<Text>().text);
+	}
+}
