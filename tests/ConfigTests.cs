@@ -44,6 +44,11 @@ public class ConfigTests : GameTest {
 		Assert.Equal(1, PlayerPrefs.GetInt("started"));
 		Assert.Equal("1.1", PlayerPrefs.GetString("settings_latestUpdateVersion"));
 		Assert.True(File.Exists(UpdatedLevel));
+		// The gift is for the first start only.
+		Restart();
+		Assert.Equal(1, PlayerPrefs.GetInt("started"));
+		Boot();
+		Assert.Equal(5, Soomla.Store.StoreInventory.GetItemBalance("crystals"));
 	}
 
 	[Theory]

@@ -16,6 +16,7 @@ public abstract class GameTest : IDisposable {
 
 	protected GameTest() {
 		data = Path.Combine(Path.GetTempPath(), "runner-tests", Guid.NewGuid().ToString("N"));
+		Engine.ScreenDpi = 320;
 		Restart();
 	}
 
