@@ -61,7 +61,8 @@ namespace UnityEngine
 	{
 		public bool useWorldSpace = true;
 		public float startWidth = 1f, endWidth = 1f;
-		readonly List<Vector3> positions = new List<Vector3>();
+		// A new LineRenderer has two positions, as in Unity.
+		readonly List<Vector3> positions = new List<Vector3> { Vector3.zero, Vector3.zero };
 
 		public int positionCount
 		{
