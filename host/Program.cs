@@ -204,6 +204,8 @@ public static class Program {
 		s += go.transform is RectTransform ? " localPosition=" + go.transform.localPosition : " position=" + go.transform.position;
 		Text text = go.GetComponent<Text>() ?? go.GetComponentInChildren<Text>();
 		if (text != null) s += " text=\"" + text.text + "\"";
+		InputField field = go.GetComponent<InputField>();
+		if (field != null) s += " input=\"" + field.text + "\"";
 		Selectable sel = go.GetComponent<Selectable>();
 		if (sel != null) s += " interactable=" + sel.interactable;
 		Image img = go.GetComponent<Image>();

@@ -53,7 +53,7 @@ public class GestureRecognizer : MonoBehaviour {
 			level.OnUserGesture(SwipeGesture(move));
 		}
 
-		if (Input.GetMouseButtonUp(0) || !Input.GetMouseButton(0)) {
+		if (!Input.GetMouseButton(0)) {
 			touching = false;
 			if (!swiped && move.magnitude <= maxTapDistance && Time.realtimeSinceStartup - startTime <= maxTapDuration) {
 				level.OnUserGesture(Gesture.Tap);

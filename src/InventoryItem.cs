@@ -43,8 +43,9 @@ public class InventoryItem : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Puts the item back into its tray slot, over the slot's background icon. An item still held
-	/// by the pointer settles in the slot when the drag ends (Dragable rescales it then).
+	/// Puts the item back into its tray slot, over the slot's background icon, at once (every caller
+	/// passes animated = false). An item still held by the pointer settles in the slot when the drag
+	/// ends (Dragable rescales it then).
 	/// </summary>
 	public void MoveToTraySlot(bool animated)
 	{
@@ -56,19 +57,8 @@ public class InventoryItem : MonoBehaviour {
 			return;
 		}
 
+		transform.localPosition = Vector3.zero;
 		transform.localScale = Vector3.one;
-		if (animated) {
-			Vector3 from = transform.localPosition;
-			var lerper = GetComponent<Lerper>();
-			if (lerper == null) {
-				lerper = gameObject.AddComponent<Lerper>();
-			}
-			lerper.Lerp(Vector3.zero, Vector3.one, 4f, (val, finished) => {
-				transform.localPosition = Vector3.Lerp(from, Vector3.zero, val.x);
-			});
-		} else {
-			transform.localPosition = Vector3.zero;
-		}
 	}
 
 	private IEnumerator SettleInTraySlotAfterDrag()

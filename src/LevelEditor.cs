@@ -35,7 +35,7 @@ public class LevelEditor : MonoBehaviour {
 		ui.ShowInputWindow("Level id:", LoadLevel);
 	}
 
-	public void LoadLevel(string levelID) {
+	private void LoadLevel(string levelID) {
 		if (string.IsNullOrEmpty(levelID)) {
 			ui.ShowErrorAlert("Level id is empty");
 			return;
@@ -110,7 +110,7 @@ public class LevelEditor : MonoBehaviour {
 		}
 	}
 
-	public void SelectItem(ItemBase item) {
+	private void SelectItem(ItemBase item) {
 		// Set first: showing the item moves the slider, which would otherwise rescale the previous one.
 		selectedItem = item;
 		ui.ShowItemPropertiesEditor(item);

@@ -24,11 +24,7 @@ public struct MapPoint {
 	}
 
 	public override bool Equals(object obj) {
-		if (!(obj is MapPoint)) {
-			return false;
-		}
-		MapPoint p = (MapPoint)obj;
-		return x == p.x && y == p.y && floor == p.floor;
+		return obj is MapPoint && this == (MapPoint)obj;
 	}
 
 	public override int GetHashCode() {

@@ -339,8 +339,9 @@ public class Player : WalkerScript {
 	}
 
 	/// <summary>
-	/// The matching action passes; break-through also needs the obstacle to give way. Otherwise
-	/// the Coal boost may break through it, or the hero is stuck.
+	/// The matching action passes; break-through also needs the obstacle to give way. Without the
+	/// action, the Coal boost may break through an obstacle that break-through destroys; otherwise
+	/// the hero is stuck.
 	/// </summary>
 	private void HitObstacle (Obstacle obstacle) {
 		Obstacle.DestructionMethod dm = obstacle.GetDestructionMethod();
@@ -348,7 +349,7 @@ public class Player : WalkerScript {
 			if (dm != Obstacle.DestructionMethod.BreakThrough || obstacle.DealWithBreakThroughHit()) {
 				return;
 			}
-		} else if (BoostActs(Boost.Type.Coal) && obstacle.DealWithBreakThroughHit()) {
+		} else if (dm == Obstacle.DestructionMethod.BreakThrough && BoostActs(Boost.Type.Coal) && obstacle.DealWithBreakThroughHit()) {
 			RaiseAppliedBoost(Boost.Type.Coal);
 			return;
 		}

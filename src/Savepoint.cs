@@ -17,24 +17,10 @@ public class Savepoint {
 
 	public override bool Equals(object obj) {
 		Savepoint sp = obj as Savepoint;
-		if ((object)sp == null) {
-			return false;
-		}
-		return totemId == sp.totemId;
+		return sp != null && totemId == sp.totemId;
 	}
 
 	public override int GetHashCode() {
 		return totemId;
-	}
-
-	public static bool operator ==(Savepoint a, Savepoint b) {
-		if ((object)a == null || (object)b == null) {
-			return (object)a == (object)b;
-		}
-		return a.totemId == b.totemId;
-	}
-
-	public static bool operator !=(Savepoint a, Savepoint b) {
-		return !(a == b);
 	}
 }

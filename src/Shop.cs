@@ -8,8 +8,6 @@ public class Shop : IStoreAssets {
 	private const string COINS_CURRENCY_ITEM_ID = "currency_coins";
 	private const string CRYSTALS_ITEM_ID = "crystals";
 
-	private const int MAX_BOOST_LEVEL = 9;
-
 	private static VirtualCurrency COINS_CURRENCY = new VirtualCurrency(
 		"Coins", "", COINS_CURRENCY_ITEM_ID);
 
@@ -64,7 +62,7 @@ public class Shop : IStoreAssets {
 		var goods = new System.Collections.Generic.List<VirtualGood> {
 			CRYSTALS, SMALL_CRYSTALS_PACK, MEDIUM_CRYSTALS_PACK, LARGE_CRYSTALS_PACK
 		};
-		for (int level = 1; level <= MAX_BOOST_LEVEL; level++) {
+		for (int level = 1; level <= Boost.MaxLevel; level++) {
 			goods.Add(new SingleUseVG("Boost level " + (level + 1), "", GetBoostLevelUpId(level),
 				new PurchaseWithVirtualItem(COINS_CURRENCY_ITEM_ID, 100 * level)));
 		}

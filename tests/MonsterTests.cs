@@ -90,7 +90,7 @@ public class MonsterTests : GameTest {
 		Player player = PlayOwnLevel(PuddleLevel);
 		Monster monster = Object.FindObjectOfType<Monster>();
 		Assert.True(RunUntil(() => monster.size == MonsterSize.Large, 10));
-		Assert.True(Shown("Root/UI/Game/Monster Appearance Waves/Waves"));
+		Assert.True(Shown("Root/UI/Waves/Monster Appearance Waves/Waves"));
 
 		if (defence == "none") {
 			Assert.True(RunUntil(() => player.dead, 15));

@@ -79,6 +79,30 @@ public class RunnerTests : GameTest {
 		Assert.Equal(passes ? 0 : 1, events.FindAll(e => e.StartsWith("stuck " + obstacle)).Count);
 	}
 
+	/// <summary>With the elixir drunk every boost acts: Coal breaks through a bamboo without the
+	/// swipe, but not an arch, which only sliding passes.</summary>
+	[Theory]
+	[InlineData("bamboo", true)]
+	[InlineData("arch", false)]
+	public void CoalBreaksThroughOnlyWhatBreakThroughDestroys(string obstacle, bool passes) {
+		Play(Row + "tile_wood_1; " + obstacle + ",tile_wood_1,exit; tile_wood_1");
+		GameSettings.settings.elixirLevel = 1;
+		RunUntil(() => player.dead || player.mapPoint.x == 6, 10);
+		Assert.Equal(!passes, player.dead);
+	}
+
+	/// <summary>With the elixir drunk, Shaman puts him back on the corner instead of falling, and he
+	/// goes on the way he can walk.</summary>
+	[Fact]
+	public void ShamanPutsHimBackInsteadOfFalling() {
+		Play(",,,,,exit; tile_wood_1\n,,,,,tile_wood_1\n" + Row + "tile_wood_1; coin,tile_wood_1");
+		GameSettings.settings.elixirLevel = 1;
+		RunUntil(() => player.dead || player.mapPoint.y == 3, 10);
+		Assert.False(player.dead);
+		Assert.Equal(new MapPoint(5, 3, 0), player.mapPoint);
+		Assert.DoesNotContain(events, e => e.StartsWith("fell"));
+	}
+
 	/// <summary>While tap and side swipes are blocked they do nothing: no jump over the spikes,
 	/// no pending turn.</summary>
 	[Fact]

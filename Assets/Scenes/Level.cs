@@ -63,7 +63,9 @@ public static partial class Scenes {
 		boostScript.stripeImage = Inactive(Img("Stripe", boostPanel).gameObject).GetComponent<Image>();
 		boostScript.elixirAnimation = BoostAnimationPrefab("Elixir Animation");
 		Img("BoostAppliedIcon", game);
-		GameObject waves = UI("Monster Appearance Waves", game);
+		// Its own canvas, not under Game (the dialogs' MainGameUI): the monster finds it with
+		// FindObjectOfType, which misses it while a dialog hides the game UI (Home from pause).
+		GameObject waves = UI("Monster Appearance Waves", Canvas("Waves", ui));
 		waves.AddComponent<GameUI.MonsterAppearanceWavesScript>().waves = Inactive(Img("Waves", waves).gameObject);
 
 		GameObject tutorial = UI("Tutorial", game);
