@@ -27,9 +27,7 @@ public static class Program {
 			default: commands.Add(args[i]); break;
 			}
 		}
-		int dpi = Engine.ScreenDpi;
 		Engine.Reset(root ?? FindProjectRoot(), Path.GetFullPath(data));
-		Engine.ScreenDpi = dpi;
 		Scenes.RegisterAll();
 		Engine.LoadScene(scene, false);
 		Engine.RunFrames(1);

@@ -65,14 +65,6 @@ public class ConfigTests : GameTest {
 	}
 
 	[Fact]
-	public void Config_CoinLimitsFromPersistentCapacityFile() {
-		Directory.CreateDirectory(Path.Combine(data, "data"));
-		File.WriteAllText(Path.Combine(data, "data", "capacity.csv"), "0,10,3\n1,10,5\n");
-		Boot();
-		Assert.Equal(3, StartLevel0());
-	}
-
-	[Fact]
 	public void Job3_LanguageTableFillsLabelsAndDialogs() {
 		Boot();
 		Assert.Equal("Игра", Find("Root/Canvas/Game Button/Text").GetComponent<Text>().text);

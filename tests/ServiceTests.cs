@@ -49,7 +49,7 @@ public class ServiceTests : GameTest {
 		Assert.True(again != null && again != shop);
 	}
 
-	// The update check, newer versions only, and the capacity file's use in play are in ConfigTests.
+	// The update check and newer versions only are in ConfigTests.
 	[Fact]
 	public void APersistentCapacityFileReplacesTheWholeTableAndUnknownLevelsHaveNoCoins() {
 		Directory.CreateDirectory(Path.Combine(data, "data"));

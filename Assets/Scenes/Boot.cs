@@ -1,7 +1,6 @@
 // Scenes of the start: Bootstrap, Preloader (persistent singletons and mode selection), Transition,
 // and the small scenes MonsterTest, LevelFailed and MainSceneLoader.
 using UnityEngine;
-using UnityEngine.UI;
 
 public static partial class Scenes {
 	static void RegisterBoot() {
@@ -14,15 +13,11 @@ public static partial class Scenes {
 	}
 
 	static void BuildBootstrap() {
-		GameObject root = Go("Root");
-		UICamera(root);
-		GameObject canvas = Canvas("Canvas", root);
+		GameObject canvas = Canvas("Canvas", Go("Root"));
 		Bootstrap b = canvas.AddComponent<Bootstrap>();
 		b.progressText = Label("Progress Text", canvas, "0.00%");
 		b.progressFiller = Img("Progress Filler", canvas);
-		GameObject error = Inactive(UI("Error Panel", canvas, typeof(Image)));
-		Label("Text", error, "Loading error");
-		b.errorPanel = error.GetComponent<RectTransform>();
+		b.errorPanel = Inactive(UI("Error Panel", canvas)).GetComponent<RectTransform>();
 	}
 
 	static void BuildPreloader() {
@@ -36,9 +31,8 @@ public static partial class Scenes {
 		inventory.bigIcons = Sprites("boost_big_", 4);
 		inventory.lockedBoostIcon = Spr("boost_locked");
 		inventory.animations = new GameObject[4];
-		string[] boosts = { "Fire", "Ice", "Coal", "Shaman" };
 		for (int i = 0; i < 4; i++) {
-			inventory.animations[i] = BoostAnimationPrefab("Boost Animation " + boosts[i]);
+			inventory.animations[i] = BoostAnimationPrefab("Boost Animation " + (Boost.Type)i);
 		}
 
 		Localizer localizer = Go("Localizer").AddComponent<Localizer>();
@@ -79,9 +73,7 @@ public static partial class Scenes {
 	}
 
 	static void BuildMainSceneLoader() {
-		GameObject root = Go("Root");
-		UICamera(root);
-		GameObject canvas = Canvas("Canvas", root);
+		GameObject canvas = Canvas("Canvas", Go("Root"));
 		MainSceneLoader loader = canvas.AddComponent<MainSceneLoader>();
 		loader.SceneBundleURL = "file://" + System.IO.Path.Combine(Application.streamingAssetsPath, "Android/scene/level");
 		loader.txt = Label("Text", canvas);

@@ -22,15 +22,14 @@ public static partial class Scenes {
 			d.purchasedTotemLargeButtonPrefab = totemButtons[1];
 			d.activeTotemSmallButtonPrefab = totemButtons[2];
 			d.activeTotemLargeButtonPrefab = totemButtons[3];
-			d.disabledTotemSmallButtonPrefab = totemButtons[4];
 			GameObject elixir = UI("Elixir Panel", w);
 			d.elixirPanelRef = elixir.transform;
 			d.elixirToggleRef = UI("Elixir Toggle", elixir, typeof(Toggle)).GetComponent<Toggle>();
 			d.helpingTextRef = Label("Helping Text", w);
 			d.helpingImageRef = Img("Helping Image", w).GetComponent<RectTransform>();
 		}, () => {
-			string[] names = { "Purchased Totem Small", "Purchased Totem Large", "Active Totem Small", "Active Totem Large", "Disabled Totem Small" };
-			totemButtons = Array.ConvertAll(names, TotemButton);
+			string[] names = { "Purchased Totem Small", "Purchased Totem Large", "Active Totem Small", "Active Totem Large" };
+			totemButtons = Array.ConvertAll(names, n => UIPrefab(n, typeof(Button)).GetComponent<Button>());
 		});
 		Dialog<Dialog_LevelWithBossesFailed>("Dialog_LevelWithBossesFailed", (d, w) => {
 			d.killedMostersCounterLabelRef = Label("Counter", w);
@@ -54,14 +53,14 @@ public static partial class Scenes {
 			UI("Row 2", d.slots);
 			d.equipementSlots = new RectTransform[3];
 			for (int i = 0; i < 3; i++) {
-				GameObject slot = UI("Equipment Slot " + i, w, typeof(Image));
+				GameObject slot = UI("Equipment Slot " + i, w);
 				Dropable drop = slot.AddComponent<Dropable>();
 				drop.areaID = i;
 				drop.onDragableItemDropped.AddPersistentListener(d.OnDragableItemDrop);
 				drop.onDragableItemRemoved.AddPersistentListener(d.OnDragableItemRemoved);
 				d.equipementSlots[i] = slot.GetComponent<RectTransform>();
 			}
-			d.raycastBlocker = Inactive(UI("Raycast Blocker", w, typeof(Image))).AddComponent<RaycastBlocker>();
+			d.raycastBlocker = Inactive(UI("Raycast Blocker", w)).AddComponent<RaycastBlocker>();
 			d.tutorialPointer = Inactive(Img("Tutorial Pointer", w).gameObject).GetComponent<RectTransform>();
 			d.tutorialHand = Inactive(Img("Tutorial Hand", w).gameObject).GetComponent<RectTransform>();
 			d.tutorialFireIcon = Inactive(Img("Tutorial Fire Icon", w).gameObject).GetComponent<Image>();
@@ -75,14 +74,7 @@ public static partial class Scenes {
 				s.backgroundIcon.gameObject.AddComponent<Button>();
 				s.boostInfoButton = Btn("Info Button", go);
 			});
-			pendingItem = Prefab("Inventory Item", go => {
-				go.AddComponent<RectTransform>();
-				go.AddComponent<Image>();
-				go.AddComponent<Button>();
-				go.AddComponent<CanvasGroup>();
-				go.AddComponent<Dragable>();
-				go.AddComponent<InventoryItem>();
-			});
+			pendingItem = UIPrefab("Inventory Item", typeof(Image), typeof(Button), typeof(CanvasGroup), typeof(Dragable), typeof(InventoryItem));
 		});
 		Dialog<Dialog_BoostLevelUp>("Dialog_BoostLevelUp", (d, w) => {
 			Label("Title", w, "", "dialog_boost_level_up_title");
@@ -94,11 +86,11 @@ public static partial class Scenes {
 			Label("Disabled", d.buttonLevelUp.gameObject);
 			Label("Price", d.buttonLevelUp.gameObject);
 			d.buttonCloseDialog = Btn("Close Button", w, d.Close);
-			d.raycastBlocker = Inactive(UI("Raycast Blocker", w, typeof(Image))).AddComponent<RaycastBlocker>();
+			d.raycastBlocker = Inactive(UI("Raycast Blocker", w)).AddComponent<RaycastBlocker>();
 			d.tutorialPointer = Inactive(Img("Tutorial Pointer", w).gameObject).GetComponent<RectTransform>();
 		});
 		Dialog<Dialog_Shop>("Dialog_Shop", (d, w) => {
-			d.header = Label("Header", w, "", "dialog_shop_title");
+			Label("Header", w, "", "dialog_shop_title");
 			d.coinsSmallPackCountLabel = Label("Coins Small Count", w);
 			d.coinsMediumPackCountLabel = Label("Coins Medium Count", w);
 			d.coinsLargePackCountLabel = Label("Coins Large Count", w);
@@ -169,13 +161,5 @@ public static partial class Scenes {
 				build(dialog, UI("Window", go));
 			});
 		});
-	}
-
-	static Button TotemButton(string name) {
-		return Prefab(name, go => {
-			go.AddComponent<RectTransform>();
-			go.AddComponent<Image>();
-			go.AddComponent<Button>();
-		}).GetComponent<Button>();
 	}
 }

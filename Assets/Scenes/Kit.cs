@@ -18,16 +18,12 @@ public static partial class Scenes {
 		RegisterDialogs();
 	}
 
-	static GameObject Go(string name, Transform parent = null, params Type[] components) {
+	static GameObject Go(string name, GameObject parent = null, params Type[] components) {
 		GameObject go = new GameObject(name, components);
 		if (parent != null) {
-			go.transform.SetParent(parent, false);
+			go.transform.SetParent(parent.transform, false);
 		}
 		return go;
-	}
-
-	static GameObject Go(string name, GameObject parent, params Type[] components) {
-		return Go(name, parent == null ? null : parent.transform, components);
 	}
 
 	static GameObject UI(string name, GameObject parent, params Type[] components) {
@@ -69,10 +65,8 @@ public static partial class Scenes {
 		return UI(name, parent, typeof(Canvas));
 	}
 
-	static Camera UICamera(GameObject parent) {
-		GameObject go = Go("UI Camera", parent, typeof(Camera));
-		go.tag = "UI Camera";
-		return go.GetComponent<Camera>();
+	static void UICamera(GameObject parent) {
+		Go("UI Camera", parent, typeof(Camera)).tag = "UI Camera";
 	}
 
 	static Sprite Spr(string name) {
@@ -90,10 +84,12 @@ public static partial class Scenes {
 	}
 
 	/// <summary>A PNG frame animation with a few blank frames.</summary>
-	static PNGAnimator Anim(string name, GameObject parent, bool ui = true) {
-		GameObject go = ui ? UI(name, parent, typeof(Image)) : Go(name, parent, typeof(SpriteRenderer));
-		PNGAnimator a = go.AddComponent<PNGAnimator>();
-		a.sprites = Sprites(name, 4);
+	static PNGAnimator Anim(string name, GameObject parent) {
+		return Frames(UI(name, parent, typeof(Image), typeof(PNGAnimator)).GetComponent<PNGAnimator>());
+	}
+
+	static PNGAnimator Frames(PNGAnimator a) {
+		a.sprites = Sprites(a.name, 4);
 		a.FPS = 20;
 		return a;
 	}
@@ -102,15 +98,24 @@ public static partial class Scenes {
 		return Go(name, parent, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
 	}
 
-	static BoxCollider Box(GameObject go, Vector3 center, Vector3 size, bool trigger = true) {
+	static BoxCollider Box(GameObject go, Vector3 center, Vector3 size) {
 		BoxCollider c = go.AddComponent<BoxCollider>();
 		c.center = center;
 		c.size = size;
-		c.isTrigger = trigger;
 		return c;
 	}
 
 	static GameObject Prefab(string name, Action<GameObject> build) {
 		return Engine.Prefab(name, build);
+	}
+
+	/// <summary>A prefab of one UI object (a RectTransform) with these components.</summary>
+	static GameObject UIPrefab(string name, params Type[] components) {
+		return Prefab(name, go => {
+			go.AddComponent<RectTransform>();
+			foreach (Type t in components) {
+				go.AddComponent(t);
+			}
+		});
 	}
 }

@@ -29,7 +29,7 @@ public static partial class Scenes {
 		level.levelEditorMode = editorMode;
 		LevelPrefabs(level);
 
-		level.uiCamera = UICamera(root);
+		UICamera(root);
 		GameObject pending = Go("Pending Direction Arrow", root);
 		Fx("FX", pending);
 		level.pendingDirectionArrow = pending;
@@ -45,7 +45,7 @@ public static partial class Scenes {
 		GameObject progress = UI("Progress Panel", game);
 		GameUI.ProgressPanelScript bar = progress.AddComponent<GameUI.ProgressPanelScript>();
 		bar.fillImage = Img("Fill", progress);
-		bar.totemIconPrefab = Prefab("Totem Icon", go => { go.AddComponent<RectTransform>(); go.AddComponent<Image>(); });
+		bar.totemIconPrefab = UIPrefab("Totem Icon", typeof(Image));
 		bar.inactiveTotemSprite = Spr("totem_inactive");
 		bar.activeTotemSprite = Spr("totem_active");
 		bar.purchasedTotemSprite = Spr("totem_purchased");
@@ -71,10 +71,8 @@ public static partial class Scenes {
 		GameObject tutorial = UI("Tutorial", game);
 		level.tutorial = tutorial.AddComponent<Tutorial>();
 		level.tutorial.label = Inactive(Label("Text", tutorial).gameObject).GetComponent<Text>();
-		level.tutorial.swipeHand = Inactive(UI("Swipe Hand", tutorial, typeof(Image)));
-		level.tutorial.tapHand = Inactive(UI("Tap Hand", tutorial, typeof(Image)));
-		level.tutorialArrowAnimationPrefab = Prefab("Tutorial Arrow", go => Anim("Arrow", go, false));
-		level.tutorialTapAnimationPrefab = Prefab("Tutorial Tap", go => Anim("Tap", go, false));
+		level.tutorial.swipeHand = Inactive(UI("Swipe Hand", tutorial));
+		level.tutorial.tapHand = Inactive(UI("Tap Hand", tutorial));
 
 		// Dialogs live under their own canvas; the alternative top panel shows above them.
 		GameObject dialogs = Canvas("Dialogs", ui);
@@ -87,12 +85,10 @@ public static partial class Scenes {
 		dm.clearUICamera = false;
 
 		GameObject editorCanvas = Canvas("EditorModeDebugCanvas", ui);
-		GameObject input = UI("Level Url", editorCanvas, typeof(Image), typeof(InputField));
-		level.levelUrlInput = input.GetComponent<InputField>();
+		level.levelUrlInput = UI("Level Url", editorCanvas, typeof(InputField)).GetComponent<InputField>();
 		level.errorsText = Label("Errors", editorCanvas);
 		Btn("Reload Button", editorCanvas, level.ReloadLevel);
-		GameObject normalCanvas = Canvas("NormalModeDebugCanvas", ui);
-		Btn("Map Button", normalCanvas, level.LoadMapScene);
+		Canvas("NormalModeDebugCanvas", ui);
 	}
 
 	static void LevelPrefabs(LevelScript l) {
@@ -114,36 +110,27 @@ public static partial class Scenes {
 		l.magicPlatformPrefab = Prefab("Magic Platform", go => {
 			go.AddComponent<Tile>();
 			go.AddComponent<Mover>().speed = 1f;
-			go.AddComponent<MagicPlatformScript>();
-			Go("Mesh", go);
 		});
 
 		l.playerPrefab = Prefab("Player", go => {
 			go.tag = "Player";
 			go.AddComponent<Animator>();
 			Box(go, new Vector3(0f, 0.5f, 0f), new Vector3(0.3f, 1f, 0.3f));
-			go.AddComponent<Rigidbody>().isKinematic = true;
 			Player player = go.AddComponent<Player>();
 			player.fireballPrefab = fireball;
 			player.speed = 2f;
 			Go("Model", go, typeof(MeshRenderer));
 		});
 		l.monsterPrefab = MonsterPrefab();
-		l.monsterBossPrefab = Prefab("Monster Boss", go => {
-			MonsterBase m = go.AddComponent<MonsterBoss>();
-			MonsterParts(go, m);
-		});
+		GameObject[] bossFx = MonsterFx();
+		l.monsterBossPrefab = Prefab("Monster Boss", go => MonsterParts(go, go.AddComponent<MonsterBoss>(), bossFx));
 		l.bossPrefab = Prefab("Main Boss", go => {
 			MainBoss b = go.AddComponent<MainBoss>();
 			b.handJoint = Go("Hand Joint", go).transform;
 			b.handAnimator = Go("Hand", go, typeof(Animator)).GetComponent<Animator>();
 			b.plopBirthFXPrefab = plop;
 		});
-		l.hiddenMonsterIndicator = Prefab("Hidden Monster Indicator", go => {
-			go.AddComponent<RectTransform>();
-			go.AddComponent<Image>();
-			go.AddComponent<HiddenMosterIndicator>();
-		});
+		l.hiddenMonsterIndicator = UIPrefab("Hidden Monster Indicator", typeof(Image), typeof(HiddenMosterIndicator));
 		l.mainCameraPrefab = Prefab("Main Camera", go => {
 			go.AddComponent<Camera>().fieldOfView = 50f;
 			go.AddComponent<Animator>().enabled = false;
@@ -151,16 +138,11 @@ public static partial class Scenes {
 			SuperCoolCamera c = go.AddComponent<SuperCoolCamera>();
 			c.switchingDuration = 1f;
 			c.distanceInBackMode = 5f;
-			c.cameraElevation = 6f;
 			c.pathPercentage = 0.5f;
 			go.transform.position = new Vector3(0f, 10f, -10f);
 		});
-		l.mainCameraForClassicModePrefab = Prefab("Classic Camera", go => {
-			go.AddComponent<Camera>();
-			go.AddComponent<ClassicModeCamera>();
-		});
 		l.waterBasePrefab = Prefab("Water", go => go.AddComponent<MeshRenderer>());
-		l.waterWavesPrefab = Prefab("Water Waves", go => go.AddComponent<MeshRenderer>());
+		l.waterWavesPrefab = Prefab("Water Waves", null);
 		l.bossLevelSkyboxMaterial = new Material(Shader.Find("Skybox"));
 
 		l.exitPrefab = Prefab("Exit", go => {
@@ -234,10 +216,7 @@ public static partial class Scenes {
 				Box(step.gameObject, new Vector3(0f, 0.3f, 0f), new Vector3(0.3f, 0.6f, 0.3f));
 			}
 		});
-		l.stormPrefab = Prefab("Storm", go => {
-			go.AddComponent<StormScript>();
-			Fx("Storm FX", go);
-		});
+		l.stormPrefab = Prefab("Storm", go => go.AddComponent<StormScript>());
 		l.holePrefab = Blank("Hole");
 		l.rocksEntrancePrefab = Blank("Rocks Entrance");
 		l.palmPrefab = Blank("Palm");
@@ -265,7 +244,7 @@ public static partial class Scenes {
 	static GameObject TilePrefab(string name) {
 		return Prefab(name, go => {
 			go.AddComponent<Tile>();
-			Go("Mesh", go, typeof(MeshRenderer));
+			Go("Mesh", go);
 			Go("Shadow", go);
 		});
 	}
@@ -294,19 +273,16 @@ public static partial class Scenes {
 		});
 	}
 
-	static GameObject unfreezeFx, birthFx, deathFx;
-
-	static void MonsterFx() {
-		unfreezeFx = FxPrefab("Unfreeze FX");
-		birthFx = FxPrefab("Birth FX");
-		deathFx = FxPrefab("Death FX");
+	/// <summary>The unfreeze, birth and death effects of a monster, built before it.</summary>
+	static GameObject[] MonsterFx() {
+		return new GameObject[] { FxPrefab("Unfreeze FX"), FxPrefab("Birth FX"), FxPrefab("Death FX") };
 	}
 
 	static GameObject MonsterPrefab() {
-		MonsterFx();
+		GameObject[] fx = MonsterFx();
 		return Prefab("Monster", go => {
 			Monster m = go.AddComponent<Monster>();
-			MonsterParts(go, m);
+			MonsterParts(go, m, fx);
 			m.distanceToKeep = 3;
 			m.jumpTriggerDistance = 0.7f;
 			m.slideTriggerDistance = 0.7f;
@@ -316,21 +292,19 @@ public static partial class Scenes {
 		});
 	}
 
-	static void MonsterParts(GameObject go, MonsterBase m) {
+	static void MonsterParts(GameObject go, MonsterBase m, GameObject[] fx) {
 		// Backward fireballs hit only objects tagged Monster.
 		go.tag = "Monster";
 		go.AddComponent<Animator>();
 		Box(go, new Vector3(0f, 0.5f, 0f), new Vector3(0.4f, 1f, 0.4f));
-		go.AddComponent<Rigidbody>().isKinematic = true;
-		m.smallModel = Go("Small Model", go, typeof(MeshRenderer));
-		m.bigModel = Inactive(Go("Big Model", go, typeof(MeshRenderer)));
+		Go("Small Model", go, typeof(MeshRenderer));
 		Go("polySurface17", go, typeof(MeshRenderer));
 		// Blinking (grown) and freezing swap the body's material for an animated one.
 		m.blinkingAnimatedTexture = BodyTexture("Blinking", go);
 		m.monsterFreezeAnimatedTexture = BodyTexture("Freeze", go);
-		m.unfreezeFXPrefab = unfreezeFx;
-		m.birthFXPrefab = birthFx;
-		m.deathFXPrefab = deathFx;
+		m.unfreezeFXPrefab = fx[0];
+		m.birthFXPrefab = fx[1];
+		m.deathFXPrefab = fx[2];
 	}
 
 	static AnimatedTexture BodyTexture(string name, GameObject monster) {
@@ -343,12 +317,6 @@ public static partial class Scenes {
 
 	/// <summary>A boost or elixir animation shown by the boost application panel.</summary>
 	static GameObject BoostAnimationPrefab(string name) {
-		return Prefab(name, go => {
-			go.AddComponent<RectTransform>();
-			go.AddComponent<Image>();
-			PNGAnimator a = go.AddComponent<PNGAnimator>();
-			a.sprites = Sprites(name, 4);
-			a.FPS = 20;
-		});
+		return Frames(UIPrefab(name, typeof(Image), typeof(PNGAnimator)).GetComponent<PNGAnimator>()).gameObject;
 	}
 }

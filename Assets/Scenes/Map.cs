@@ -17,12 +17,10 @@ public static partial class Scenes {
 		map.MapSceneScript script = canvas.AddComponent<map.MapSceneScript>();
 		script.laserBeamPrefab = beam;
 		script.elixirIcon = Spr("elixir");
-		script.backgroundImage = UI("Background", canvas, typeof(RawImage)).GetComponent<RawImage>();
 		GameObject scroll = UI("Scroll", canvas, typeof(ScrollRect));
 		script.scroller = scroll.GetComponent<ScrollRect>();
 		GameObject contents = UI("Contents", scroll);
 		script.scroller.content = contents.GetComponent<RectTransform>();
-		script.scrolledContents = contents.GetComponent<RectTransform>();
 		script.laserBeamsContainer = UI("Laser Beams", contents).GetComponent<RectTransform>();
 		for (int i = 0; i < 5; i++) {
 			string id = i.ToString();
@@ -47,10 +45,8 @@ public static partial class Scenes {
 		Btn("Feedback Button", canvas, script.OnSendFeedbackButtonClick);
 
 		GameObject dialogs = Canvas("Dialogs", root);
-		GameObject top = Inactive(UI("Top Panel", dialogs));
-		Btn("Shop Button", top);
 		DialogManager dm = dialogs.AddComponent<DialogManager>();
-		dm.topPanel = top;
+		dm.topPanel = Inactive(UI("Top Panel", dialogs));
 		dm.clearUICamera = false;
 		Btn("Shop Button", canvas, dm.OpenShop);
 		Btn("Inventory Button", canvas, dm.OpenInventory);
@@ -70,14 +66,13 @@ public static partial class Scenes {
 		ui.scaleSliderRef = UI("Scale Slider", ui.propertiesEditor, typeof(Slider)).GetComponent<Slider>();
 		ui.scaleSliderRef.minValue = 0.1f;
 		ui.scaleSliderRef.maxValue = 3f;
-		ui.itemsPanel = UI("Items Panel", canvas);
 		GameObject alert = Inactive(UI("Alert Window", canvas));
 		Label("Error", alert);
 		Btn("Button", alert);
 		ui.alertWindow = alert.GetComponent<RectTransform>();
 		GameObject input = Inactive(UI("Input Window", canvas));
 		Label("Message", input);
-		GameObject field = UI("InputField", input, typeof(Image), typeof(InputField));
+		UI("InputField", input, typeof(InputField));
 		Btn("OK Button", input);
 		Btn("Cancel Button", input);
 		ui.inputWindow = input.GetComponent<RectTransform>();

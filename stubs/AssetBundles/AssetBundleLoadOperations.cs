@@ -44,11 +44,8 @@ namespace AssetBundles
 				return false;
 			}
 			LoadedAssetBundle bundle = AssetBundleManager.GetLoadedAssetBundle (m_AssetBundleName, out m_DownloadingError);
-			if (m_DownloadingError != null) {
-				return false;
-			}
 			if (bundle == null) {
-				return true;
+				return m_DownloadingError == null;
 			}
 			m_Request = new AssetRequest ();
 			if (m_Type == typeof (AssetBundleManifest)) {
@@ -90,11 +87,8 @@ namespace AssetBundles
 				return false;
 			}
 			LoadedAssetBundle bundle = AssetBundleManager.GetLoadedAssetBundle (m_AssetBundleName, out m_DownloadingError);
-			if (m_DownloadingError != null) {
-				return false;
-			}
 			if (bundle == null) {
-				return true;
+				return m_DownloadingError == null;
 			}
 			m_Request = m_IsAdditive ? Application.LoadLevelAdditiveAsync (m_LevelName) : Application.LoadLevelAsync (m_LevelName);
 			return false;

@@ -13,8 +13,6 @@ namespace AssetBundles
 	{
 		const string PlatformName = "Android";
 
-		static string m_BaseDownloadingURL = "";
-		static string[] m_ActiveVariants = { };
 		public static AssetBundleManifest m_AssetBundleManifest = null;
 
 		static Dictionary<string, LoadedAssetBundle> m_LoadedAssetBundles = new Dictionary<string, LoadedAssetBundle> ();
@@ -23,15 +21,9 @@ namespace AssetBundles
 		static List<AssetBundleLoadOperation> m_InProgressOperations = new List<AssetBundleLoadOperation> ();
 		static AssetBundleManager m_Instance;
 
-		public static string BaseDownloadingURL {
-			get { return m_BaseDownloadingURL; }
-			set { m_BaseDownloadingURL = value; }
-		}
+		public static string BaseDownloadingURL { get; private set; } = "";
 
-		public static string[] ActiveVariants {
-			get { return m_ActiveVariants; }
-			set { m_ActiveVariants = value; }
-		}
+		public static string[] ActiveVariants { get; set; } = { };
 
 		public static AssetBundleManifest AssetBundleManifestObject {
 			set { m_AssetBundleManifest = value; }
@@ -54,9 +46,7 @@ namespace AssetBundles
 			m_AssetBundleManifest = null;
 
 			LoadAssetBundle (PlatformName);
-			var operation = new AssetBundleLoadManifestOperation (PlatformName, "AssetBundleManifest", typeof (AssetBundleManifest));
-			AddOperation (operation);
-			return operation;
+			return AddOperation (new AssetBundleLoadManifestOperation (PlatformName, "AssetBundleManifest", typeof (AssetBundleManifest)));
 		}
 
 		/// <summary>
@@ -69,7 +59,7 @@ namespace AssetBundles
 				return assetBundleName;
 			}
 			string[] bundlesWithVariant = m_AssetBundleManifest.GetAllAssetBundlesWithVariant ();
-			foreach (string variant in m_ActiveVariants) {
+			foreach (string variant in ActiveVariants) {
 				string candidate = assetBundleName + "." + variant;
 				if (Array.IndexOf (bundlesWithVariant, candidate) >= 0) {
 					return candidate;
@@ -82,18 +72,14 @@ namespace AssetBundles
 		{
 			assetBundleName = RemapVariantName (assetBundleName);
 			LoadAssetBundle (assetBundleName);
-			var operation = new AssetBundleLoadAssetOperationFull (assetBundleName, assetName, type);
-			AddOperation (operation);
-			return operation;
+			return AddOperation (new AssetBundleLoadAssetOperationFull (assetBundleName, assetName, type));
 		}
 
 		public static AssetBundleLoadOperation LoadLevelAsync (string assetBundleName, string levelName, bool isAdditive)
 		{
 			assetBundleName = RemapVariantName (assetBundleName);
 			LoadAssetBundle (assetBundleName);
-			var operation = new AssetBundleLoadLevelOperation (assetBundleName, levelName, isAdditive);
-			AddOperation (operation);
-			return operation;
+			return AddOperation (new AssetBundleLoadLevelOperation (assetBundleName, levelName, isAdditive));
 		}
 
 		/// <summary>
@@ -113,7 +99,7 @@ namespace AssetBundles
 		internal static string NameWithoutVariant (string assetBundleName)
 		{
 			int dot = assetBundleName.LastIndexOf ('.');
-			if (dot >= 0 && Array.IndexOf (m_ActiveVariants, assetBundleName.Substring (dot + 1)) >= 0) {
+			if (dot >= 0 && Array.IndexOf (ActiveVariants, assetBundleName.Substring (dot + 1)) >= 0) {
 				return assetBundleName.Substring (0, dot);
 			}
 			return assetBundleName;
@@ -121,20 +107,15 @@ namespace AssetBundles
 
 		static void LoadAssetBundle (string assetBundleName)
 		{
-			LoadedAssetBundle bundle;
-			if (m_LoadedAssetBundles.TryGetValue (assetBundleName, out bundle)) {
-				bundle.m_ReferencedCount++;
-				return;
-			}
-			if (m_DownloadingWWWs.ContainsKey (assetBundleName)) {
+			if (m_LoadedAssetBundles.ContainsKey (assetBundleName) || m_DownloadingWWWs.ContainsKey (assetBundleName)) {
 				return;
 			}
 			m_DownloadingErrors.Remove (assetBundleName);
-			m_DownloadingWWWs.Add (assetBundleName, new WWW (m_BaseDownloadingURL + assetBundleName));
+			m_DownloadingWWWs.Add (assetBundleName, new WWW (BaseDownloadingURL + assetBundleName));
 		}
 
 		// The operations are advanced by the manager's Update, so one manager object is kept alive.
-		static void AddOperation (AssetBundleLoadOperation operation)
+		static T AddOperation<T> (T operation) where T : AssetBundleLoadOperation
 		{
 			if (m_Instance == null) {
 				var go = new GameObject ("AssetBundleManager", typeof (AssetBundleManager));
@@ -142,6 +123,7 @@ namespace AssetBundles
 				m_Instance = go.GetComponent<AssetBundleManager> ();
 			}
 			m_InProgressOperations.Add (operation);
+			return operation;
 		}
 
 		void Update ()

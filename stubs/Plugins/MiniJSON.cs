@@ -10,9 +10,6 @@ namespace MiniJSON
 	{
 		public static object Deserialize (string json)
 		{
-			if (json == null) {
-				return null;
-			}
 			try {
 				using (var document = JsonDocument.Parse (json)) {
 					return ToObject (document.RootElement);

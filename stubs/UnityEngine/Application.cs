@@ -25,42 +25,17 @@ namespace UnityEngine
 			get { return Path.Combine(s_DataRoot, "Assets", "StreamingAssets"); }
 		}
 
-		public static string temporaryCachePath
-		{
-			get { return Path.Combine(s_PersistentDataPath, "tmp"); }
-		}
-
 		public static string version
 		{
-			get { return Engine.Version; }
-		}
-
-		public static RuntimePlatform platform
-		{
-			get { return RuntimePlatform.Android; }
+			get { return "1.0"; }
 		}
 
 		public static SystemLanguage systemLanguage
 		{
-			get { return Engine.Language; }
+			get { return SystemLanguage.English; }
 		}
 
 		public static int targetFrameRate = -1;
-
-		public static bool isPlaying
-		{
-			get { return true; }
-		}
-
-		public static bool isEditor
-		{
-			get { return false; }
-		}
-
-		public static string loadedLevelName
-		{
-			get { return World.LoadedLevelName; }
-		}
 
 		public static void LoadLevel(string name)
 		{

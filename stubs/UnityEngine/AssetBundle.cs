@@ -18,27 +18,6 @@ namespace UnityEngine
 			m_Bytes = bytes ?? new byte[0];
 		}
 
-		public static AssetBundle LoadFromFile(string path)
-		{
-			if (!File.Exists(path)) return null;
-			return new AssetBundle(Path.GetFileName(path), File.ReadAllBytes(path));
-		}
-
-		public static AssetBundle LoadFromMemory(byte[] binary)
-		{
-			return new AssetBundle("", binary);
-		}
-
-		public Object LoadAsset(string name)
-		{
-			return LoadAsset(name, typeof(Object));
-		}
-
-		public T LoadAsset<T>(string name) where T : Object
-		{
-			return LoadAsset(name, typeof(T)) as T;
-		}
-
 		public Object LoadAsset(string name, Type type)
 		{
 			if (m_Destroyed) return null;
@@ -52,28 +31,6 @@ namespace UnityEngine
 			Object asset = Engine.LoadAsset(m_Name, name);
 			if (asset == null || !type.IsInstanceOfType(asset)) return null;
 			return asset;
-		}
-
-		public AssetBundleRequest LoadAssetAsync(string name)
-		{
-			return LoadAssetAsync(name, typeof(Object));
-		}
-
-		public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object
-		{
-			return LoadAssetAsync(name, typeof(T));
-		}
-
-		public AssetBundleRequest LoadAssetAsync(string name, Type type)
-		{
-			AssetBundleRequest request = new AssetBundleRequest(LoadAsset(name, type));
-			request.Complete();
-			return request;
-		}
-
-		public bool Contains(string name)
-		{
-			return Engine.LoadAsset(m_Name, name) != null;
 		}
 
 		public void Unload(bool unloadAllLoadedObjects)

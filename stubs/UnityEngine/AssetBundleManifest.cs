@@ -31,11 +31,6 @@ namespace UnityEngine
 			return manifest;
 		}
 
-		public string[] GetAllAssetBundles()
-		{
-			return m_Bundles.ToArray();
-		}
-
 		public string[] GetAllAssetBundlesWithVariant()
 		{
 			return m_Bundles.FindAll(b => b.Contains(".")).ToArray();
@@ -45,26 +40,6 @@ namespace UnityEngine
 		{
 			Hash128 hash;
 			return assetBundleName != null && m_Hashes.TryGetValue(assetBundleName, out hash) ? hash : new Hash128();
-		}
-
-		public string[] GetDirectDependencies(string assetBundleName)
-		{
-			string[] deps;
-			return assetBundleName != null && m_Dependencies.TryGetValue(assetBundleName, out deps) ? (string[])deps.Clone() : new string[0];
-		}
-
-		public string[] GetAllDependencies(string assetBundleName)
-		{
-			List<string> all = new List<string>();
-			Stack<string> todo = new Stack<string>(GetDirectDependencies(assetBundleName));
-			while (todo.Count > 0)
-			{
-				string d = todo.Pop();
-				if (all.Contains(d)) continue;
-				all.Add(d);
-				foreach (string dd in GetDirectDependencies(d)) todo.Push(dd);
-			}
-			return all.ToArray();
 		}
 	}
 }

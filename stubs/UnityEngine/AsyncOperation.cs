@@ -8,17 +8,9 @@ namespace UnityEngine
 	{
 		bool m_IsDone;
 
-		public bool allowSceneActivation = true;
-		public int priority;
-
 		public bool isDone
 		{
 			get { return m_IsDone; }
-		}
-
-		public float progress
-		{
-			get { return m_IsDone ? 1f : 0f; }
 		}
 
 		internal void Complete()

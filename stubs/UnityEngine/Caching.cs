@@ -28,15 +28,5 @@ namespace UnityEngine
 			if (Directory.Exists(Folder)) Directory.Delete(Folder, true);
 			return true;
 		}
-
-		public static bool IsVersionCached(string url, int version)
-		{
-			return File.Exists(PathFor(url, version.ToString()));
-		}
-
-		public static bool IsVersionCached(string url, Hash128 hash)
-		{
-			return File.Exists(PathFor(url, hash.ToString()));
-		}
 	}
 }

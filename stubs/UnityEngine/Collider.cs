@@ -6,7 +6,6 @@ namespace UnityEngine
 	public partial class Collider : Component
 	{
 		public bool enabled = true;
-		public bool isTrigger;
 
 		public Rigidbody attachedRigidbody
 		{

@@ -7,10 +7,9 @@ namespace UnityEngine
 {
 	public sealed partial class Coroutine : YieldInstruction
 	{
-		internal enum WaitKind { None, NextFrame, Seconds, EndOfFrame, FixedUpdate, Coroutine }
+		internal enum WaitKind { NextFrame, Seconds, EndOfFrame, Coroutine }
 
 		internal readonly MonoBehaviour m_Owner;
-		internal readonly IEnumerator m_Routine;
 		internal readonly string m_MethodName;
 		internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
 		internal bool m_Done;
@@ -22,7 +21,6 @@ namespace UnityEngine
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
 		{
 			m_Owner = owner;
-			m_Routine = routine;
 			m_MethodName = methodName;
 			m_Stack.Push(routine);
 		}

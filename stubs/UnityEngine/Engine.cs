@@ -15,12 +15,9 @@ namespace UnityEngine
 		public static List<string> OpenedURLs = new List<string>();
 		public static bool QuitRequested;
 		public static int ScreenDpi = 320;
-		public static string Version = "1.0";
-		public static SystemLanguage Language = SystemLanguage.English;
-		public static List<string> GUITexts = new List<string>();
 
 		// A fresh world: no objects, scenes or assets, time 0, timeScale 1, input cleared;
-		// PlayerPrefs reloaded from persistentDataPath. ScreenDpi, Version and Language are kept.
+		// PlayerPrefs reloaded from persistentDataPath. ScreenDpi is kept.
 		public static void Reset(string dataRoot, string persistentDataPath)
 		{
 			Application.s_DataRoot = dataRoot ?? "";
@@ -38,7 +35,6 @@ namespace UnityEngine
 			s_Assets.Clear();
 			OpenedURLs = new List<string>();
 			QuitRequested = false;
-			GUITexts = new List<string>();
 			PlayerPrefs.Reload();
 		}
 
@@ -168,7 +164,7 @@ namespace UnityEngine
 			if (button == null && toggle != null) {
 				// A touch on a toggle flips it.
 				if (!toggle.IsActive() || !toggle.IsInteractable()) return false;
-				toggle.OnPointerClick(null);
+				toggle.isOn = !toggle.isOn;
 				return true;
 			}
 			if (button == null || !button.isActiveAndEnabled || !button.IsInteractable()) return false;

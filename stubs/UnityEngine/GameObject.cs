@@ -53,11 +53,6 @@ namespace UnityEngine
 			set { m_Tag = value; }
 		}
 
-		public bool CompareTag(string tag)
-		{
-			return m_Tag == tag;
-		}
-
 		public bool activeSelf
 		{
 			get { return m_ActiveSelf; }
@@ -71,12 +66,6 @@ namespace UnityEngine
 					if (!t.m_GameObject.m_ActiveSelf) return false;
 				return true;
 			}
-		}
-
-		public bool active
-		{
-			get { return activeInHierarchy; }
-			set { SetActive(value); }
 		}
 
 		public void SetActive(bool value)
@@ -96,8 +85,7 @@ namespace UnityEngine
 		public Component AddComponent(Type componentType)
 		{
 			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type needed in new Type[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-					if (needed != null && needed != componentType && GetComponent(needed) == null) AddComponent(needed);
+				if (req.m_Type0 != componentType && GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
 
 			if (typeof(Transform).IsAssignableFrom(componentType))
 			{
@@ -131,13 +119,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in m_Components)
-				if (!c.m_Destroyed && c.GetType().Name == type) return c;
-			return null;
-		}
-
 		public T[] GetComponents<T>()
 		{
 			return Cast<T>(GetComponents(typeof(T)));
@@ -159,11 +140,6 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>(bool includeInactive)
 		{
 			return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-		}
-
-		public Component GetComponentInChildren(Type type)
-		{
-			return GetComponentInChildren(type, false);
 		}
 
 		public Component GetComponentInChildren(Type type, bool includeInactive)
@@ -222,15 +198,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			List<Component> list = new List<Component>();
-			for (Transform t = m_Transform; !ReferenceEquals(t, null); t = t.m_Parent)
-				if (includeInactive || t.m_GameObject.activeInHierarchy)
-					list.AddRange(t.m_GameObject.GetComponents(typeof(T)));
-			return Cast<T>(list.ToArray());
-		}
-
 		static T[] Cast<T>(Component[] components)
 		{
 			T[] result = new T[components.Length];
@@ -265,26 +232,9 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static GameObject FindWithTag(string tag)
-		{
-			return FindGameObjectWithTag(tag);
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> list = new List<GameObject>();
-			foreach (GameObject go in World.Objects)
-				if (!go.m_Destroyed && go.m_Tag == tag && go.activeInHierarchy) list.Add(go);
-			return list.ToArray();
-		}
-
 		// ---- Messages ----
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		public void SendMessage(string methodName)
 		{
 			if (!activeInHierarchy) return;
 			bool received = false;
@@ -292,19 +242,10 @@ namespace UnityEngine
 			{
 				MonoBehaviour mb = c as MonoBehaviour;
 				if (ReferenceEquals(mb, null) || mb.m_Destroyed) continue;
-				if (LifeCycle.CallMessage(mb, methodName, value)) received = true;
+				if (LifeCycle.CallMessage(mb, methodName, null)) received = true;
 			}
-			if (!received && options == SendMessageOptions.RequireReceiver)
+			if (!received)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			foreach (Component c in GetComponentsInChildren(typeof(MonoBehaviour), false))
-				LifeCycle.CallMessage((MonoBehaviour)c, methodName, parameter);
 		}
 	}
 }

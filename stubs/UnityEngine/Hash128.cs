@@ -17,11 +17,6 @@ namespace UnityEngine
 			m_u32_3 = u32_3;
 		}
 
-		public bool isValid
-		{
-			get { return m_u32_0 != 0 || m_u32_1 != 0 || m_u32_2 != 0 || m_u32_3 != 0; }
-		}
-
 		public static Hash128 Parse(string hashString)
 		{
 			string hex = (hashString ?? "").Trim().PadRight(32, '0');
@@ -54,8 +49,5 @@ namespace UnityEngine
 		{
 			return (int)(m_u32_0 ^ m_u32_1 ^ m_u32_2 ^ m_u32_3);
 		}
-
-		public static bool operator ==(Hash128 a, Hash128 b) { return a.Equals(b); }
-		public static bool operator !=(Hash128 a, Hash128 b) { return !a.Equals(b); }
 	}
 }

@@ -14,7 +14,7 @@ namespace UnityEngine
 		}
 
 		static readonly Queue<PointerState> s_Queue = new Queue<PointerState>();
-		static Vector2 s_Position, s_PreviousPosition;
+		static Vector2 s_Position;
 		static bool s_Down, s_WasDown;
 		static HashSet<KeyCode> s_PendingKeys = new HashSet<KeyCode>();
 		static HashSet<KeyCode> s_KeysDown = new HashSet<KeyCode>();
@@ -22,7 +22,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			s_Queue.Clear();
-			s_Position = s_PreviousPosition = Vector2.zero;
+			s_Position = Vector2.zero;
 			s_Down = s_WasDown = false;
 			s_PendingKeys = new HashSet<KeyCode>();
 			s_KeysDown = new HashSet<KeyCode>();
@@ -44,7 +44,6 @@ namespace UnityEngine
 		internal static void BeginFrame()
 		{
 			s_WasDown = s_Down;
-			s_PreviousPosition = s_Position;
 			if (s_Queue.Count > 0)
 			{
 				PointerState s = s_Queue.Dequeue();
@@ -70,55 +69,9 @@ namespace UnityEngine
 			return button == 0 && s_Down && !s_WasDown;
 		}
 
-		public static bool GetMouseButtonUp(int button)
-		{
-			return button == 0 && !s_Down && s_WasDown;
-		}
-
-		public static int touchCount
-		{
-			get { return s_Down || s_WasDown ? 1 : 0; }
-		}
-
-		public static Touch GetTouch(int index)
-		{
-			Touch t = new Touch();
-			if (index != 0 || touchCount == 0) return t;
-			t.fingerId = 0;
-			t.position = s_Position;
-			t.deltaPosition = s_Position - s_PreviousPosition;
-			t.deltaTime = Time.unscaledDeltaTime;
-			t.tapCount = 1;
-			if (s_Down && !s_WasDown) t.phase = TouchPhase.Began;
-			else if (!s_Down) t.phase = TouchPhase.Ended;
-			else if (s_Position != s_PreviousPosition) t.phase = TouchPhase.Moved;
-			else t.phase = TouchPhase.Stationary;
-			return t;
-		}
-
-		public static Touch[] touches
-		{
-			get { return touchCount == 0 ? new Touch[0] : new Touch[] { GetTouch(0) }; }
-		}
-
-		public static bool touchSupported
-		{
-			get { return true; }
-		}
-
 		public static bool GetKeyDown(KeyCode key)
 		{
 			return s_KeysDown.Contains(key);
-		}
-
-		public static bool GetKey(KeyCode key)
-		{
-			return s_KeysDown.Contains(key);
-		}
-
-		public static bool anyKeyDown
-		{
-			get { return s_KeysDown.Count > 0 || GetMouseButtonDown(0); }
 		}
 	}
 }

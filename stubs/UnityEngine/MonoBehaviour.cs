@@ -13,13 +13,6 @@ namespace UnityEngine
 		internal bool m_Started;
 		internal bool m_StartQueued;
 
-		public bool useGUILayout = true;
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
-		}
-
 		// ---- Coroutines ----
 
 		public Coroutine StartCoroutine(IEnumerator routine)
@@ -40,40 +33,19 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(string methodName)
 		{
-			return StartCoroutine(methodName, null);
-		}
-
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			MethodInfo m = LifeCycle.FindMethod(GetType(), methodName, value == null ? -1 : 1);
+			MethodInfo m = LifeCycle.FindMethod(GetType(), methodName, 0);
 			if (m == null)
 			{
 				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
 				return null;
 			}
-			object[] args = m.GetParameters().Length == 1 ? new object[] { value } : new object[0];
-			IEnumerator routine = LifeCycle.Invoke(this, m, args) as IEnumerator;
+			IEnumerator routine = LifeCycle.Invoke(this, m, new object[0]) as IEnumerator;
 			return StartCoroutine(routine, methodName);
-		}
-
-		public Coroutine StartCoroutine_Auto(IEnumerator routine)
-		{
-			return StartCoroutine(routine);
 		}
 
 		public void StopCoroutine(string methodName)
 		{
 			Scheduler.StopCoroutines(this, co => co.m_MethodName == methodName);
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			Scheduler.StopCoroutines(this, co => ReferenceEquals(co.m_Routine, routine));
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			Scheduler.StopCoroutines(this, co => ReferenceEquals(co, routine));
 		}
 
 		public void StopAllCoroutines()
@@ -88,29 +60,9 @@ namespace UnityEngine
 			Scheduler.AddInvoke(this, methodName, time, -1f);
 		}
 
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			Scheduler.AddInvoke(this, methodName, time, repeatRate);
-		}
-
 		public void CancelInvoke()
 		{
 			Scheduler.CancelInvokes(this, null);
-		}
-
-		public void CancelInvoke(string methodName)
-		{
-			Scheduler.CancelInvokes(this, methodName);
-		}
-
-		public bool IsInvoking()
-		{
-			return Scheduler.IsInvoking(this, null);
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			return Scheduler.IsInvoking(this, methodName);
 		}
 	}
 }

@@ -103,11 +103,5 @@ namespace UnityEngine
 		{
 			if (key != null && s_Values.Remove(key)) Save();
 		}
-
-		public static void DeleteAll()
-		{
-			s_Values.Clear();
-			Save();
-		}
 	}
 }

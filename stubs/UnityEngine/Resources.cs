@@ -9,16 +9,6 @@ namespace UnityEngine
 	{
 		static readonly string[] s_Extensions = { ".csv", ".txt", ".json", ".bytes", ".xml" };
 
-		public static Object Load(string path)
-		{
-			return Load(path, typeof(Object));
-		}
-
-		public static T Load<T>(string path) where T : Object
-		{
-			return Load(path, typeof(T)) as T;
-		}
-
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return null;

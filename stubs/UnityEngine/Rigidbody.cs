@@ -5,7 +5,5 @@ namespace UnityEngine
 {
 	public partial class Rigidbody : Component
 	{
-		public bool isKinematic;
-		public bool useGravity = true;
 	}
 }

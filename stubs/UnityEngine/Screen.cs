@@ -13,10 +13,5 @@ namespace UnityEngine
 		{
 			get { return 1080; }
 		}
-
-		public static float dpi
-		{
-			get { return Engine.ScreenDpi; }
-		}
 	}
 }

@@ -31,15 +31,5 @@ namespace UnityEngine
 				return s_DeviceId;
 			}
 		}
-
-		public static string deviceModel
-		{
-			get { return "Headless"; }
-		}
-
-		public static string operatingSystem
-		{
-			get { return Environment.OSVersion.ToString(); }
-		}
 	}
 }

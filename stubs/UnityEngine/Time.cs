@@ -37,16 +37,6 @@ namespace UnityEngine
 			get { return s_InFixedStep ? s_FixedDeltaTime : s_DeltaTime; }
 		}
 
-		public static float unscaledDeltaTime
-		{
-			get { return FrameLength; }
-		}
-
-		public static float unscaledTime
-		{
-			get { return (float)s_Realtime; }
-		}
-
 		public static float fixedTime
 		{
 			get { return (float)s_FixedTime; }
@@ -72,11 +62,6 @@ namespace UnityEngine
 		public static int frameCount
 		{
 			get { return s_FrameCount; }
-		}
-
-		public static float timeSinceLevelLoad
-		{
-			get { return (float)s_Time; }
 		}
 	}
 }

@@ -59,16 +59,6 @@ namespace UnityEngine
 			return new WWW(url, version.ToString());
 		}
 
-		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc)
-		{
-			return new WWW(url, version.ToString());
-		}
-
-		public static WWW LoadFromCacheOrDownload(string url, Hash128 hash)
-		{
-			return new WWW(url, hash.ToString());
-		}
-
 		public static WWW LoadFromCacheOrDownload(string url, Hash128 hash, uint crc)
 		{
 			return new WWW(url, hash.ToString());
@@ -189,11 +179,6 @@ namespace UnityEngine
 		public static string EscapeURL(string s)
 		{
 			return WebUtility.UrlEncode(s);
-		}
-
-		public static string UnEscapeURL(string s)
-		{
-			return WebUtility.UrlDecode(s);
 		}
 
 		bool IEnumerator.MoveNext()

@@ -38,12 +38,11 @@ namespace Soomla.Store
 		// Checks and takes the price, gives one of the item, then reports the purchase.
 		public override void Buy (string payload)
 		{
-			var target = StoreInfo.GetItemByItemId (TargetItemId);
-			if (target.GetBalance () < Amount) {
+			if (!CanAfford ()) {
 				Debug.Log ("SOOMLA: cannot afford " + AssociatedItem.ItemId + " (" + Amount + " " + TargetItemId + ")");
 				throw new InsufficientFundsException (TargetItemId);
 			}
-			target.Take (Amount);
+			StoreInfo.GetItemByItemId (TargetItemId).Take (Amount);
 			AssociatedItem.Give (1);
 			Debug.Log ("SOOMLA: purchased " + AssociatedItem.ItemId + " for " + Amount + " " + TargetItemId);
 			StoreEvents.OnItemPurchased (AssociatedItem, payload);
@@ -93,7 +92,6 @@ namespace Soomla.Store
 				return;
 			}
 			Debug.Log ("SOOMLA: market purchase of " + MarketItem.ProductId + " paid (test)");
-			StoreEvents.OnMarketPurchase (AssociatedItem, payload);
 			AssociatedItem.Give (1);
 			StoreEvents.OnItemPurchased (AssociatedItem, payload);
 		}

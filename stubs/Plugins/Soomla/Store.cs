@@ -100,7 +100,7 @@ namespace Soomla.Store
 
 		public static void BuyItem (string itemId, string payload)
 		{
-			((PurchasableVirtualItem)StoreInfo.Get (itemId)).Buy (payload);
+			((PurchasableVirtualItem)StoreInfo.Get (itemId)).PurchaseType.Buy (payload);
 		}
 
 		public static bool CanAfford (string itemId)
@@ -128,8 +128,6 @@ namespace Soomla.Store
 	{
 		public static Action OnSoomlaStoreInitialized = delegate {};
 		public static Action<PurchasableVirtualItem, string> OnItemPurchased = delegate {};
-		public static Action<PurchasableVirtualItem, string> OnMarketPurchase = delegate {};
 		public static Action<VirtualCurrency, int, int> OnCurrencyBalanceChanged = delegate {};
-		public static Action<VirtualGood, int, int> OnGoodBalanceChanged = delegate {};
 	}
 }

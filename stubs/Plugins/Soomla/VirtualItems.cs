@@ -7,20 +7,28 @@ namespace Soomla.Store
 {
 	public abstract class VirtualItem
 	{
-		public string Name;
-		public string Description;
 		public string ItemId;
 
 		protected VirtualItem (string name, string description, string itemId)
 		{
-			Name = name;
-			Description = description;
 			ItemId = itemId;
 		}
 
-		public abstract int Give (int amount);
-		public abstract int Take (int amount);
-		public abstract int GetBalance ();
+		public virtual void Give (int amount)
+		{
+			PlayerPrefs.SetInt ("soomla.balance." + ItemId, GetBalance () + amount);
+			PlayerPrefs.Save ();
+		}
+
+		public void Take (int amount)
+		{
+			Give (-amount);
+		}
+
+		public int GetBalance ()
+		{
+			return PlayerPrefs.GetInt ("soomla.balance." + ItemId, 0);
+		}
 	}
 
 	public abstract class PurchasableVirtualItem : VirtualItem
@@ -38,28 +46,6 @@ namespace Soomla.Store
 		{
 			return PurchaseType.CanAfford ();
 		}
-
-		public void Buy (string payload)
-		{
-			PurchaseType.Buy (payload);
-		}
-	}
-
-	// An item whose own balance is stored (currencies and single-use goods).
-	static class Balances
-	{
-		public static int Get (string itemId)
-		{
-			return PlayerPrefs.GetInt ("soomla.balance." + itemId, 0);
-		}
-
-		public static int Change (string itemId, int delta)
-		{
-			int balance = Get (itemId) + delta;
-			PlayerPrefs.SetInt ("soomla.balance." + itemId, balance);
-			PlayerPrefs.Save ();
-			return balance;
-		}
 	}
 
 	public class VirtualCurrency : VirtualItem
@@ -69,23 +55,10 @@ namespace Soomla.Store
 		{
 		}
 
-		public override int Give (int amount)
+		public override void Give (int amount)
 		{
-			int balance = Balances.Change (ItemId, amount);
-			StoreEvents.OnCurrencyBalanceChanged (this, balance, amount);
-			return balance;
-		}
-
-		public override int Take (int amount)
-		{
-			int balance = Balances.Change (ItemId, -amount);
-			StoreEvents.OnCurrencyBalanceChanged (this, balance, -amount);
-			return balance;
-		}
-
-		public override int GetBalance ()
-		{
-			return Balances.Get (ItemId);
+			base.Give (amount);
+			StoreEvents.OnCurrencyBalanceChanged (this, GetBalance (), amount);
 		}
 	}
 
@@ -102,19 +75,9 @@ namespace Soomla.Store
 			CurrencyItemId = currencyItemId;
 		}
 
-		public override int Give (int amount)
+		public override void Give (int amount)
 		{
-			return StoreInfo.GetItemByItemId (CurrencyItemId).Give (CurrencyAmount * amount);
-		}
-
-		public override int Take (int amount)
-		{
-			return StoreInfo.GetItemByItemId (CurrencyItemId).Take (CurrencyAmount * amount);
-		}
-
-		public override int GetBalance ()
-		{
-			return 0;
+			StoreInfo.GetItemByItemId (CurrencyItemId).Give (CurrencyAmount * amount);
 		}
 	}
 
@@ -132,25 +95,6 @@ namespace Soomla.Store
 			: base (name, description, itemId, purchaseType)
 		{
 		}
-
-		public override int Give (int amount)
-		{
-			int balance = Balances.Change (ItemId, amount);
-			StoreEvents.OnGoodBalanceChanged (this, balance, amount);
-			return balance;
-		}
-
-		public override int Take (int amount)
-		{
-			int balance = Balances.Change (ItemId, -amount);
-			StoreEvents.OnGoodBalanceChanged (this, balance, -amount);
-			return balance;
-		}
-
-		public override int GetBalance ()
-		{
-			return Balances.Get (ItemId);
-		}
 	}
 
 	// A pack of a single-use good: giving it gives its amount of the good.
@@ -166,19 +110,9 @@ namespace Soomla.Store
 			GoodAmount = amount;
 		}
 
-		public override int Give (int amount)
+		public override void Give (int amount)
 		{
-			return StoreInfo.GetItemByItemId (GoodItemId).Give (GoodAmount * amount);
-		}
-
-		public override int Take (int amount)
-		{
-			return StoreInfo.GetItemByItemId (GoodItemId).Take (GoodAmount * amount);
-		}
-
-		public override int GetBalance ()
-		{
-			return 0;
+			StoreInfo.GetItemByItemId (GoodItemId).Give (GoodAmount * amount);
 		}
 	}
 }

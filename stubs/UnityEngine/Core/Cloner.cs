@@ -16,7 +16,7 @@ namespace UnityEngine
 		const int MaxDepth = 10;
 		static readonly Assembly s_Engine = typeof(Object).Assembly;
 
-		internal static Object Clone(Object original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation)
+		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
 		{
 			if (ReferenceEquals(original, null) || original.m_Destroyed)
 			{
@@ -39,20 +39,8 @@ namespace UnityEngine
 				root.m_Name = sourceObject.m_Name + "(Clone)";
 
 				Transform src = sourceObject.transform, dst = root.transform;
-				if (!ReferenceEquals(parent, null))
-				{
-					dst.SetParent(parent, false);
-					if (worldPositionStays)
-					{
-						dst.position = src.position;
-						dst.rotation = src.rotation;
-					}
-				}
-				else
-				{
-					dst.position = src.position;
-					dst.rotation = src.rotation;
-				}
+				dst.position = src.position;
+				dst.rotation = src.rotation;
 				if (position.HasValue) dst.position = position.Value;
 				if (rotation.HasValue) dst.rotation = rotation.Value;
 			}

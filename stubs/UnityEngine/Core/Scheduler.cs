@@ -83,11 +83,6 @@ namespace UnityEngine
 					co.m_Wait = Coroutine.WaitKind.EndOfFrame;
 					return;
 				}
-				if (y is WaitForFixedUpdate)
-				{
-					co.m_Wait = Coroutine.WaitKind.FixedUpdate;
-					return;
-				}
 				if (y is IEnumerator)
 				{
 					co.m_Stack.Push((IEnumerator)y);
@@ -151,13 +146,6 @@ namespace UnityEngine
 		{
 			foreach (InvokeEntry e in s_Invokes)
 				if (ReferenceEquals(e.owner, owner) && (methodName == null || e.methodName == methodName)) e.cancelled = true;
-		}
-
-		internal static bool IsInvoking(MonoBehaviour owner, string methodName)
-		{
-			foreach (InvokeEntry e in s_Invokes)
-				if (!e.cancelled && ReferenceEquals(e.owner, owner) && (methodName == null || e.methodName == methodName)) return true;
-			return false;
 		}
 
 		internal static void RunInvokes()

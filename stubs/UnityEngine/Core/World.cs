@@ -29,7 +29,6 @@ namespace UnityEngine
 		static int s_HoldDepth;
 
 		internal static readonly Dictionary<string, Action> Scenes = new Dictionary<string, Action>();
-		internal static string LoadedLevelName = "";
 
 		internal static void Reset()
 		{
@@ -47,7 +46,6 @@ namespace UnityEngine
 			s_PrefabDepth = 0;
 			s_HoldDepth = 0;
 			Scenes.Clear();
-			LoadedLevelName = "";
 		}
 
 		// ---- Prefab building and held-back life cycle ----
@@ -209,7 +207,6 @@ namespace UnityEngine
 					if (!go.m_Destroyed && ReferenceEquals(go.m_Transform.m_Parent, null) && !go.m_DontDestroyOnLoad)
 						DestroyNow(go);
 				s_Objects.RemoveAll(go => go.m_Destroyed);
-				LoadedLevelName = name;
 			}
 			Hold();
 			try

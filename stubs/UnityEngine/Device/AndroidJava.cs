@@ -11,7 +11,7 @@ namespace UnityEngine
 		readonly string className;
 		readonly Dictionary<string, object> fields = new Dictionary<string, object> ();
 
-		public AndroidJavaObject (string className, params object[] args)
+		public AndroidJavaObject (string className)
 		{
 			this.className = className;
 		}
@@ -29,7 +29,7 @@ namespace UnityEngine
 			throw new NotSupportedException ("AndroidJavaObject stand-in: no static field " + className + "." + fieldName);
 		}
 
-		public T Call<T> (string methodName, params object[] args)
+		public T Call<T> (string methodName)
 		{
 			if (className == "android.app.Activity" && methodName == "getWindowManager") {
 				return (T)(object)new AndroidJavaObject ("android.view.WindowManager");

@@ -5,9 +5,6 @@ namespace UnityEngine
 	{
 		static System.Random rng = new System.Random(0);
 
-		// Engine.Reset may call this so every run draws the same numbers.
-		public static void InitState(int seed) { rng = new System.Random(seed); }
-
 		// [0, 1], both ends included as in Unity.
 		public static float value { get { return (float)(rng.Next(0, 16777217) / 16777216.0); } }
 
@@ -29,30 +26,6 @@ namespace UnityEngine
 				{
 					Vector3 v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
 					if (v.sqrMagnitude <= 1f) return v;
-				}
-			}
-		}
-
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				while (true)
-				{
-					Vector2 v = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
-					if (v.sqrMagnitude <= 1f) return v;
-				}
-			}
-		}
-
-		public static Vector3 onUnitSphere
-		{
-			get
-			{
-				while (true)
-				{
-					Vector3 v = insideUnitSphere;
-					if (v.sqrMagnitude > 1E-06f) return v.normalized;
 				}
 			}
 		}

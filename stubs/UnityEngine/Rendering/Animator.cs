@@ -14,11 +14,6 @@ namespace UnityEngine
 
 		// Every SetTrigger, in order (a stand-in record for tests; Unity has no such list).
 		public readonly List<string> triggers = new List<string>();
-		// The state GetCurrentAnimatorStateInfo reports; set by a test to stand for a playing clip.
-		public string currentStateName = "";
-
-		public Avatar avatar;
-		public float speed = 1f;
 
 		public void SetTrigger(string name) { triggers.Add(name); }
 		public void SetFloat(string name, float value) { floats[name] = value; }
@@ -29,22 +24,19 @@ namespace UnityEngine
 			return floats.TryGetValue(name, out v) ? v : 0f;
 		}
 
-		// With no state machine there are no transitions.
+		// With no state machine there are no transitions and no named states.
 		public bool IsInTransition(int layerIndex) { return false; }
 		public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex) { return new AnimatorTransitionInfo(); }
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(currentStateName); }
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
 	}
 
 	public partial struct AnimatorStateInfo
 	{
-		readonly string m_Name;
-		internal AnimatorStateInfo(string name) { m_Name = name; }
-		public bool IsName(string name) { return !string.IsNullOrEmpty(m_Name) && m_Name == name; }
+		public bool IsName(string name) { return false; }
 	}
 
 	public partial struct AnimatorTransitionInfo
 	{
-		readonly string m_Name;
-		public bool IsName(string name) { return !string.IsNullOrEmpty(m_Name) && m_Name == name; }
+		public bool IsName(string name) { return false; }
 	}
 }

@@ -20,6 +20,5 @@ namespace UnityEngine
 	{
 		public float intensity = 1f;
 		public float range = 10f;
-		public Color color = Color.white;
 	}
 }

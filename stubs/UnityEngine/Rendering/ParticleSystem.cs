@@ -4,12 +4,9 @@ namespace UnityEngine
 {
 	public partial class ParticleSystem : Component
 	{
-		public float duration { get; set; } = 5f;
+		public float duration { get; } = 5f;
 		public bool loop = true;
 		public float playbackSpeed = 1f;
-
-		// Stand-in records for tests.
-		public int playCount, stopCount, pauseCount;
 
 		bool m_Playing, m_Paused;
 		float m_StartTime;
@@ -22,45 +19,32 @@ namespace UnityEngine
 				return m_Playing;
 			}
 		}
-		public bool isPaused { get { return m_Paused; } }
-		public bool isStopped { get { return !isPlaying && !m_Paused; } }
 
-		public void Play() { Play(true); }
-		public void Play(bool withChildren)
+		public void Play()
 		{
-			foreach (ParticleSystem ps in Targets(withChildren))
+			foreach (ParticleSystem ps in GetComponentsInChildren<ParticleSystem>(true))
 			{
 				if (!ps.m_Paused) ps.m_StartTime = Time.time;
 				ps.m_Playing = true;
 				ps.m_Paused = false;
-				ps.playCount++;
 			}
 		}
 
-		public void Stop() { Stop(true); }
-		public void Stop(bool withChildren)
+		public void Stop()
 		{
-			foreach (ParticleSystem ps in Targets(withChildren))
+			foreach (ParticleSystem ps in GetComponentsInChildren<ParticleSystem>(true))
 			{
 				ps.m_Playing = false;
 				ps.m_Paused = false;
-				ps.stopCount++;
 			}
 		}
 
-		public void Pause() { Pause(true); }
-		public void Pause(bool withChildren)
+		public void Pause()
 		{
-			foreach (ParticleSystem ps in Targets(withChildren))
+			foreach (ParticleSystem ps in GetComponentsInChildren<ParticleSystem>(true))
 			{
 				if (ps.isPlaying) { ps.m_Playing = false; ps.m_Paused = true; }
-				ps.pauseCount++;
 			}
-		}
-
-		ParticleSystem[] Targets(bool withChildren)
-		{
-			return withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new ParticleSystem[] { this };
 		}
 	}
 }

@@ -11,12 +11,6 @@ namespace UnityEngine
 		Material m_Shared;
 		bool m_Instanced;
 
-		public Material sharedMaterial
-		{
-			get { return m_Shared; }
-			set { m_Shared = value; m_Instanced = false; }
-		}
-
 		// Like Unity, the first read makes this renderer its own copy of the shared material.
 		public Material material
 		{
@@ -54,7 +48,6 @@ namespace UnityEngine
 	public partial class SpriteRenderer : Renderer
 	{
 		public Sprite sprite;
-		public Color color = Color.white;
 	}
 
 	public partial class LineRenderer : Renderer
@@ -82,6 +75,5 @@ namespace UnityEngine
 
 	public partial class TextMesh : Component
 	{
-		public string text = "";
 	}
 }

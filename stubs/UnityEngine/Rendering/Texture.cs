@@ -24,27 +24,16 @@ namespace UnityEngine
 			pixels[y * width + x] = color;
 		}
 
-		public Color GetPixel(int x, int y)
-		{
-			x = Mathf.Clamp(x, 0, width - 1);
-			y = Mathf.Clamp(y, 0, height - 1);
-			return pixels[y * width + x];
-		}
-
 		// Uploads to the graphics card in Unity; the pixels already live in memory here.
 		public void Apply() { }
 	}
 
 	public partial class Sprite : Object
 	{
-		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
-
+		// Nothing reads a sprite's texture, rect or pivot headless.
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{
-			// Unity's pivot argument is normalized; the property is in pixels.
-			return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height) };
+			return new Sprite();
 		}
 	}
 }

@@ -1,27 +1,17 @@
 // Stand-in of the Unity engine for headless runs: UnityEngine.UI.ScrollRect. Dragging moves the
-// content (clamped to the viewport, no inertia); onValueChanged fires with the normalized position
-// whenever the content has moved, as in Unity's LateUpdate.
-using System;
-using UnityEngine.Events;
+// content (clamped to the view, no inertia).
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
 	public partial class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 	{
-		[Serializable]
-		public partial class ScrollRectEvent : UnityEvent<Vector2> { }
-
 		public RectTransform content;
-		public RectTransform viewport;
-		public bool horizontal = true;
-		public bool vertical = true;
-		public ScrollRectEvent onValueChanged = new ScrollRectEvent();
 
-		Vector2 pointerStart, contentStart, lastNormalized;
-		bool dragging, seen;
+		Vector2 pointerStart, contentStart;
+		bool dragging;
 
-		RectTransform viewRect { get { return viewport != null ? viewport : transform as RectTransform; } }
+		RectTransform viewRect { get { return transform as RectTransform; } }
 
 		// Content and view extents in the view's local space.
 		void Extents(out Vector2 cMin, out Vector2 cMax, out Vector2 vMin, out Vector2 vMax)
@@ -34,44 +24,11 @@ namespace UnityEngine.UI
 			cMin = Vector2.Min(a, b); cMax = Vector2.Max(a, b);
 		}
 
-		float Axis(int axis)
-		{
-			Vector2 cMin, cMax, vMin, vMax;
-			Extents(out cMin, out cMax, out vMin, out vMax);
-			float cSize = cMax[axis] - cMin[axis], vSize = vMax[axis] - vMin[axis];
-			if (cSize <= vSize) return vMin[axis] > cMin[axis] ? 1f : 0f;
-			return (vMin[axis] - cMin[axis]) / (cSize - vSize);
-		}
-
-		void SetAxis(int axis, float value)
-		{
-			Vector2 cMin, cMax, vMin, vMax;
-			Extents(out cMin, out cMax, out vMin, out vMax);
-			float hidden = (cMax[axis] - cMin[axis]) - (vMax[axis] - vMin[axis]);
-			float offset = (vMin[axis] - value * hidden) - cMin[axis];
-			Vector3 p = content.localPosition;
-			p[axis] += offset;
-			content.localPosition = p;
-		}
-
-		public float horizontalNormalizedPosition { get { return Axis(0); } set { SetAxis(0, value); } }
-		public float verticalNormalizedPosition { get { return Axis(1); } set { SetAxis(1, value); } }
-		public Vector2 normalizedPosition
-		{
-			get { return new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition); }
-			set { horizontalNormalizedPosition = value.x; verticalNormalizedPosition = value.y; }
-		}
-
-		Camera EventCamera()
-		{
-			Canvas c = GetComponentInParent<Canvas>();
-			return c != null && c.renderMode != RenderMode.ScreenSpaceOverlay ? c.worldCamera : null;
-		}
-
+		// The canvases are screen-space overlay: no event camera.
 		public virtual void OnBeginDrag(PointerEventData eventData)
 		{
 			if (!IsActive() || content == null) return;
-			dragging = RectTransformUtility.ScreenPointToLocalPointInRectangle(viewRect, eventData.position, EventCamera(), out pointerStart);
+			dragging = RectTransformUtility.ScreenPointToLocalPointInRectangle(viewRect, eventData.position, null, out pointerStart);
 			contentStart = content.anchoredPosition;
 		}
 
@@ -79,17 +36,14 @@ namespace UnityEngine.UI
 		{
 			if (!dragging || !IsActive()) return;
 			Vector2 local;
-			if (!RectTransformUtility.ScreenPointToLocalPointInRectangle(viewRect, eventData.position, EventCamera(), out local)) return;
-			Vector2 pos = contentStart + (local - pointerStart);
-			if (!horizontal) pos.x = content.anchoredPosition.x;
-			if (!vertical) pos.y = content.anchoredPosition.y;
-			content.anchoredPosition = pos;
+			if (!RectTransformUtility.ScreenPointToLocalPointInRectangle(viewRect, eventData.position, null, out local)) return;
+			content.anchoredPosition = contentStart + (local - pointerStart);
 			Clamp();
 		}
 
 		public virtual void OnEndDrag(PointerEventData eventData) { dragging = false; }
 
-		// Keeps the content covering the viewport (Unity's Clamped movement).
+		// Keeps the content covering the view (Unity's Clamped movement).
 		void Clamp()
 		{
 			Vector2 cMin, cMax, vMin, vMax;
@@ -97,7 +51,6 @@ namespace UnityEngine.UI
 			Vector3 p = content.localPosition;
 			for (int axis = 0; axis < 2; axis++)
 			{
-				if (axis == 0 ? !horizontal : !vertical) continue;
 				float cSize = cMax[axis] - cMin[axis], vSize = vMax[axis] - vMin[axis];
 				float shift = 0f;
 				if (cSize <= vSize) shift = vMin[axis] - cMin[axis];
@@ -106,17 +59,6 @@ namespace UnityEngine.UI
 				p[axis] += shift;
 			}
 			content.localPosition = p;
-		}
-
-		protected virtual void LateUpdate()
-		{
-			if (content == null) return;
-			Vector2 n = normalizedPosition;
-			if (seen && n == lastNormalized) return;
-			bool first = !seen;
-			seen = true;
-			lastNormalized = n;
-			if (!first) onValueChanged.Invoke(n);
 		}
 	}
 }

@@ -10,7 +10,6 @@ namespace UnityEngine.Events
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 	public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
 	[Serializable]
@@ -24,7 +23,6 @@ namespace UnityEngine.Events
 		protected void RemoveCall(Delegate d) { runtime.Remove(d); }
 
 		public void RemoveAllListeners() { runtime.Clear(); }
-		public int GetPersistentEventCount() { return persistent.Count; }
 
 		// The calls as they stand when Invoke starts: changes made by a listener apply to the next Invoke.
 		protected List<Delegate> Calls()
@@ -49,16 +47,13 @@ namespace UnityEngine.Events
 	{
 		public void AddListener(UnityAction call) { AddCall(call); }
 		public void AddPersistentListener(UnityAction call) { AddPersistentCall(call); }
-		public void RemoveListener(UnityAction call) { RemoveCall(call); }
 		public void Invoke() { foreach (Delegate d in Calls()) ((UnityAction)d)(); }
 	}
 
 	[Serializable]
 	public partial class UnityEvent<T0> : UnityEventBase
 	{
-		public void AddListener(UnityAction<T0> call) { AddCall(call); }
 		public void AddPersistentListener(UnityAction<T0> call) { AddPersistentCall(call); }
-		public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
 		public void Invoke(T0 arg0) { foreach (Delegate d in Calls()) ((UnityAction<T0>)d)(arg0); }
 	}
 
@@ -72,20 +67,9 @@ namespace UnityEngine.Events
 	}
 
 	[Serializable]
-	public partial class UnityEvent<T0, T1, T2> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1, T2> call) { AddCall(call); }
-		public void AddPersistentListener(UnityAction<T0, T1, T2> call) { AddPersistentCall(call); }
-		public void RemoveListener(UnityAction<T0, T1, T2> call) { RemoveCall(call); }
-		public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach (Delegate d in Calls()) ((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2); }
-	}
-
-	[Serializable]
 	public partial class UnityEvent<T0, T1, T2, T3> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0, T1, T2, T3> call) { AddCall(call); }
-		public void AddPersistentListener(UnityAction<T0, T1, T2, T3> call) { AddPersistentCall(call); }
-		public void RemoveListener(UnityAction<T0, T1, T2, T3> call) { RemoveCall(call); }
 		public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3) { foreach (Delegate d in Calls()) ((UnityAction<T0, T1, T2, T3>)d)(arg0, arg1, arg2, arg3); }
 	}
 }

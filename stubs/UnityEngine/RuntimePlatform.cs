@@ -1,8 +1,0 @@
-// Stand-in of the Unity engine for headless runs: UnityEngine.RuntimePlatform.
-namespace UnityEngine
-{
-	public enum RuntimePlatform
-	{
-		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13
-	}
-}
