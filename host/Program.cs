@@ -166,14 +166,21 @@ public static class Program {
 		PointerEventData e = new PointerEventData(null);
 		e.pointerDrag = item;
 		e.position = Center;
-		foreach (IBeginDragHandler h in item.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(e);
+		foreach (IBeginDragHandler h in Enabled<IBeginDragHandler>(item)) h.OnBeginDrag(e);
 		Engine.RunFrames(1);
 		e.position = target.transform.position;
-		foreach (IDragHandler h in item.GetComponents<IDragHandler>()) h.OnDrag(e);
+		foreach (IDragHandler h in Enabled<IDragHandler>(item)) h.OnDrag(e);
 		Engine.RunFrames(1);
-		foreach (IDropHandler h in target.GetComponents<IDropHandler>()) h.OnDrop(e);
-		foreach (IEndDragHandler h in item.GetComponents<IEndDragHandler>()) h.OnEndDrag(e);
+		foreach (IDropHandler h in Enabled<IDropHandler>(target)) h.OnDrop(e);
+		foreach (IEndDragHandler h in Enabled<IEndDragHandler>(item)) h.OnEndDrag(e);
 		Engine.RunFrames(1);
+	}
+
+	/// <summary>The handlers of enabled behaviours only, as the event system calls them.</summary>
+	static List<T> Enabled<T>(GameObject go) {
+		List<T> handlers = new List<T>(go.GetComponents<T>());
+		handlers.RemoveAll(h => !((Behaviour)(object)h).isActiveAndEnabled);
+		return handlers;
 	}
 
 	/// <summary>"type PATH TEXT": PATH may hold spaces; it is the longest start of the argument that names an object.</summary>
@@ -222,8 +229,13 @@ public static class Program {
 		Console.WriteLine(s);
 	}
 
-	/// <summary>"prefs KEY int|float|string VALUE" sets a pref, e.g. to start a job from a given state.</summary>
+	/// <summary>"prefs KEY int|float|string VALUE" sets a pref, e.g. to start a job from a given state.
+	/// The store's own keys are refused: balances come only from play and the store.</summary>
 	static void SetPref(string[] p) {
+		if (p[0].StartsWith("soomla.")) {
+			Console.WriteLine("refused: " + p[0] + " belongs to the store");
+			return;
+		}
 		if (p[1] == "int") PlayerPrefs.SetInt(p[0], int.Parse(p[2]));
 		else if (p[1] == "float") PlayerPrefs.SetFloat(p[0], float.Parse(p[2], System.Globalization.CultureInfo.InvariantCulture));
 		else PlayerPrefs.SetString(p[0], p[2]);

@@ -196,8 +196,8 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 		progress.lastPlayedLevel = levelID;
 		GameSettings.settings.SaveGameProgress(progress);
 		
-		// On the first level the home buttons are disabled; a run from the editor keeps them, as they lead back to it.
-		topPanelHomeButton.interactable = alternativeTopPanelHomeButton.interactable = !(progress.IsFirstLevel(levelID)) || runFromEditor;
+		// On the first level the home buttons are disabled.
+		topPanelHomeButton.interactable = alternativeTopPanelHomeButton.interactable = !(progress.IsFirstLevel(levelID));
 
 		if (levelEditorMode)
 		{

@@ -127,15 +127,16 @@ public class Player : WalkerScript {
 	}
 
 	/// <summary>
-	/// Entering a tile without floor is a fall, unless the Shaman puts the hero back on his last
-	/// tile, turned to a side he can walk on (the pending one first).
+	/// Reaching the border of a tile with no floor ahead is a fall into that cell, so the hero never
+	/// takes a map position without floor; the Shaman instead puts him back on the tile's center,
+	/// turned to a side he can walk on (the pending one first).
 	/// </summary>
-	public override void OnChangeMapPosition () {
-		base.OnChangeMapPosition();
-		if (dead || LevelScript.levelMap.IsWalkablePoint(mapPoint)) {
+	public override void OnApproachedToBorder () {
+		base.OnApproachedToBorder();
+		if (dead || CanWalk(mapPoint, direction)) {
 			return;
 		}
-		MapPoint last = previousMapPoint;
+		MapPoint last = mapPoint;
 		MovementDirection left = direction.CCW90();
 		MovementDirection right = direction.CW90();
 		MovementDirection rescue = null;
@@ -153,7 +154,7 @@ public class Player : WalkerScript {
 		}
 		Fail("fall");
 		if (evPlayerFellOffTheFloor != null) {
-			evPlayerFellOffTheFloor(this, mapPoint, direction);
+			evPlayerFellOffTheFloor(this, last.Next(direction), direction);
 		}
 	}
 

@@ -59,6 +59,17 @@ public class BoostTests : GameTest {
 		Assert.Equal(2, InventoryScript.instance.GetBoost(Boost.Type.Fire).level);
 	}
 
+	[Fact]
+	public void LockedBoostCannotBeDraggedToASlot() {
+		Boot();
+		PlayLevel("1");
+		Do("click UI/Game/Top Panel/Inventory Button");
+		Assert.True(RunUntil(() => Opened(DialogManager.DialogType.Inventory) != null, 5));
+		Do("drag " + FirstSlot + "/Inventory Item(Clone) " + Inventory + "/Equipment Slot 0");
+		Assert.Null(InventoryScript.instance.GetEquipementSlot(Boost.Type.Fire));
+		Assert.NotNull(Find(FirstSlot + "/Inventory Item(Clone)"));
+	}
+
 	[Theory]
 	[InlineData(100, true)]
 	[InlineData(99, false)]

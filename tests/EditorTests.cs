@@ -46,8 +46,9 @@ public class EditorTests : GameTest {
 		Assert.Contains("palm(scale=2.00)", PlayerPrefs.GetString("editing_level"));
 		Assert.False(PlayerPrefs.HasKey("run_from_editor"));
 
-		// Home leads back to the editor, which reopens the edited level.
-		Do("click Root/UI/Game/Top Panel/Home Button");
+		// On fresh progress Home stays disabled; the debug canvas leads back to the editor, which reopens the edited level.
+		Assert.False(Find("Root/UI/Game/Top Panel/Home Button").GetComponent<Button>().interactable);
+		Do("click Root/UI/NormalModeDebugCanvas/Levels Button");
 		Assert.True(RunUntil(() => Object.FindObjectOfType<LevelEditor>() != null, 5));
 		Engine.RunFrames(1);
 		Assert.Equal(" Уровень: 9", Text(Editor + "Level Id"));

@@ -34,6 +34,10 @@ public class LevelSheetTests {
 	}
 
 	static string Cell(LevelMap m, int x, int y) {
+		// The written sheet ends at the last occupied column, before the shipped one's empty border.
+		if (x >= m.size.width) {
+			return "-";
+		}
 		string s = m.floor[x, y, 0] == null ? "-" : m.floor[x, y, 0].csv_name;
 		Construction c = m.constructions[x, y, 0];
 		if (c != null) {

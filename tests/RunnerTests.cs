@@ -8,7 +8,7 @@ public class RunnerTests : GameTest {
 	Player player;
 	readonly List<string> events = new List<string>();
 
-	/// <summary>Level 0 from the start: born, turned by the tutorial's swipe, coins and totem, exit.</summary>
+	/// <summary>Level 0 from the start: born, turned by the tutorial's swipe, coins and totem (lit when passed), exit.</summary>
 	[Fact]
 	public void Level0PlayedFromTheStartToTheExit() {
 		Open("Bootstrap");
@@ -19,8 +19,11 @@ public class RunnerTests : GameTest {
 		Tutorial tutorial = Object.FindObjectOfType<Tutorial>();
 		Assert.True(RunUntil(() => tutorial.swipeHand.activeSelf && Time.timeScale == 0f, 10));
 		Assert.Equal(new MapPoint(5, 1, 0), player.mapPoint);
+		TotemScript totem2 = System.Array.Find(Object.FindObjectsOfType<TotemScript>(), t => t.mapPoint == new MapPoint(6, 3, 0));
+		Assert.False(totem2.fire.activeSelf);
 		Do("swipe up-left");
 		Assert.True(RunUntil(() => Find("UI/Dialogs/Dialog_LevelCleared(Clone)") != null, 10));
+		Assert.True(totem2.fire.activeSelf);
 
 		Assert.Equal("born", events[0]);
 		Assert.Equal(MovementDirection.Up, player.direction);
@@ -41,7 +44,8 @@ public class RunnerTests : GameTest {
 	[InlineData(false)]
 	[InlineData(true)]
 	public void TurnsAtTheCornerOnlyWhenSwiped(bool swipe) {
-		Play(",,,,,exit; tile_wood_1\n,,,,,tile_wood_1\n" + Row + "tile_wood_1; coin,tile_wood_1");
+		// The cell past the corner lies inside the sheet.
+		Play(",,,,,exit; tile_wood_1\n,,,,,tile_wood_1\n" + Row + "tile_wood_1; coin,tile_wood_1,,");
 		RunUntil(() => player.mapPoint.x == 2);
 		if (swipe) {
 			Do("swipe up-left");
@@ -95,7 +99,8 @@ public class RunnerTests : GameTest {
 	/// goes on the way he can walk.</summary>
 	[Fact]
 	public void ShamanPutsHimBackInsteadOfFalling() {
-		Play(",,,,,exit; tile_wood_1\n,,,,,tile_wood_1\n" + Row + "tile_wood_1; coin,tile_wood_1");
+		// The cell past the corner lies inside the sheet.
+		Play(",,,,,exit; tile_wood_1\n,,,,,tile_wood_1\n" + Row + "tile_wood_1; coin,tile_wood_1,,");
 		GameSettings.settings.elixirLevel = 1;
 		RunUntil(() => player.dead || player.mapPoint.y == 3, 10);
 		Assert.False(player.dead);
@@ -162,7 +167,7 @@ public class RunnerTests : GameTest {
 		player.evPlayerGatheredCoin += (p, c) => events.Add("coin");
 		player.evPlayerPassingTotem += (p, t) => events.Add("totem " + At(t.GetComponent<TotemScript>()));
 		player.evPlayerChangedPendingDirection += (p, d) => events.Add("pending " + d.asString());
-		player.evPlayerFellOffTheFloor += (p, m, d) => events.Add("fell " + At(p));
+		player.evPlayerFellOffTheFloor += (p, m, d) => events.Add("fell " + m.x + "," + m.y);
 		player.evPlayerStuckInTrash += (p, m, d, o) => events.Add("stuck " + o.name.Replace("(Clone)", "").ToLower() + " " + At(p));
 	}
 

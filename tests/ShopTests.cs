@@ -1,5 +1,5 @@
-// Job 11, the shop: crystal packs bought with coins, coin packs through the market (unpaid here),
-// and the purchase result.
+// Job 11, the shop: crystal packs bought with coins, coin packs through the market (unpaid here,
+// and not to be minted through prefs), and the purchase result.
 using dialogs;
 using Soomla.Store;
 using UnityEngine;
@@ -47,6 +47,8 @@ public class ShopTests : GameTest {
 		PurchaseWithMarket.TestPays = paid;
 		Do("click " + Shop + "/Coins Small Button", "wait 0.5");
 
+		// Nor does the host's prefs command mint coins.
+		Do("prefs soomla.balance.currency_coins int 5000");
 		Assert.Equal(paid ? 900 : 400, StoreInventory.GetItemBalance("currency_coins"));
 		Assert.Equal(5, StoreInventory.GetItemBalance("crystals"));
 		Assert.Equal(paid, PurchaseResult() != null);

@@ -88,7 +88,7 @@ public static partial class Scenes {
 		level.levelUrlInput = UI("Level Url", editorCanvas, typeof(InputField)).GetComponent<InputField>();
 		level.errorsText = Label("Errors", editorCanvas);
 		Btn("Reload Button", editorCanvas, level.ReloadLevel);
-		Canvas("NormalModeDebugCanvas", ui);
+		Btn("Levels Button", Canvas("NormalModeDebugCanvas", ui), level.ShowLevelsPanel);
 	}
 
 	static void LevelPrefabs(LevelScript l) {
@@ -152,7 +152,7 @@ public static partial class Scenes {
 		l.savePointTotem1Prefab = Prefab("Totem", go => {
 			TotemScript t = go.AddComponent<TotemScript>();
 			Box(go, new Vector3(0f, 0.5f, 0f), new Vector3(0.4f, 1f, 0.4f));
-			t.fire = Go("Fire", go);
+			t.fire = Inactive(Go("Fire", go));
 			Fx("Fire FX", t.fire);
 		});
 		l.coinPrefab = Prefab("Coin", go => {
