@@ -136,25 +136,24 @@ public class Player : WalkerScript {
 		if (dead || CanWalk(mapPoint, direction)) {
 			return;
 		}
-		MapPoint last = mapPoint;
 		MovementDirection left = direction.CCW90();
 		MovementDirection right = direction.CW90();
 		MovementDirection rescue = null;
-		if (pendingDirection == right && CanWalk(last, right)) {
+		if (pendingDirection == right && CanWalk(mapPoint, right)) {
 			rescue = right;
-		} else if (CanWalk(last, left)) {
+		} else if (CanWalk(mapPoint, left)) {
 			rescue = left;
-		} else if (CanWalk(last, right)) {
+		} else if (CanWalk(mapPoint, right)) {
 			rescue = right;
 		}
 		if (rescue != null && UseBoost(Boost.Type.Shaman)) {
-			MoveTo(last);
+			MoveTo(mapPoint);
 			Turn(rescue);
 			return;
 		}
 		Fail("fall");
 		if (evPlayerFellOffTheFloor != null) {
-			evPlayerFellOffTheFloor(this, last.Next(direction), direction);
+			evPlayerFellOffTheFloor(this, mapPoint.Next(direction), direction);
 		}
 	}
 
