@@ -45,6 +45,7 @@ public class AnimatedTexture : MonoBehaviour {
 		savedMaterial = animatedTextureRenderer.material;
 
 		animatedTextureRenderer.material = animatedTextureMaterial;
+		animatedTextureRenderer.enabled = true;
 
 		animating = true;
 		startTime = Time.time;
@@ -86,13 +87,15 @@ public class AnimatedTexture : MonoBehaviour {
 		int vIndex = index / uvAnimationTileX;
 
 		// stop animating?
-		if (uIndex > size.x + 1 && vIndex > size.y + 1 && !repeat) 
+		if (uIndex >= uvAnimationTileX - 1 && vIndex >= uvAnimationTileY - 1 && !repeat) 
 		{
 			animating = false;
-			// The renderer is hidden here unless stopOnLastFrame is set. The offset stays at the
-			// last frame shown.
-			if (!stopOnLastFrame)
+			// The renderer is hidden here, with its saved material back, unless stopOnLastFrame is
+			// set. The offset stays at the last frame shown.
+			if (!stopOnLastFrame) {
 				animatedTextureRenderer.enabled = false;
+				RestoreMaterial ();
+			}
 			return;
 		}
 

@@ -98,7 +98,8 @@ public class Bootstrap : MonoBehaviour {
                 // Passing the manifest hash means a changed bundle misses the cache and is
                 // downloaded afresh.
                 WWW download = WWW.LoadFromCacheOrDownload(url, hash, 0);
-                while (!download.isDone) {
+                // A download that ends with an error goes round once more, so the check below sees it.
+                while (!download.isDone || !string.IsNullOrEmpty(download.error)) {
                     yield return 1;
                     // On any error the error panel is shown and loading stops; the cached flag
                     // stays unset, so the next launch retries all bundles.

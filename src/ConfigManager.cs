@@ -213,15 +213,16 @@ public class ConfigManager : MonoBehaviour
 			else
 			{
 				Debug.Log("No fresh updates");
+				latestUpdateVersion = update;
 			}
 		}
 		else
 		{
 			yield return StartCoroutine(ApplyLatestUpdate(update));
 		}
-			
-		latestUpdateVersion = update;
 
+		// ApplyLatestUpdate records the version only when the whole update went through, so a
+		// failed one is tried again at the next check.
 		updating = false;
 	}
 
@@ -308,7 +309,7 @@ public class ConfigManager : MonoBehaviour
 		}
 		else
 		{
-			Debug.Log("Http error '" + (www.responseHeaders)["STATUS"] + "' for " + absoluteConfigPath + "/updates/" + update + "/levels.csv");
+			Debug.Log("Http error '" + www.error + "' for " + absoluteConfigPath + "/updates/" + update + "/levels.csv");
 			yield break;
 		}
 

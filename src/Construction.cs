@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class Construction : ICSVConvertable {
     public Construction(ConstructionObject t, int x, int y, int floor, int r, float s = 1f) {
@@ -175,7 +176,7 @@ public class Construction : ICSVConvertable {
                 return args;
             }
             if (scale != 1) {
-                args.Add("scale=" + scale.ToString("F2"));
+                args.Add("scale=" + scale.ToString("F2", CultureInfo.InvariantCulture));
             }
             if (rotation != 0) {
                 args.Add("rotate=" + rotation.ToString());

@@ -26,7 +26,7 @@ public class DoorButtonScript : MonoBehaviour {
 	            // The trigger is disabled so the button fires once; a later entry does nothing.
 	            GetComponent<Collider>().enabled = false;
 	            if (buttonPushSound != null)
-	                AudioSource.PlayClipAtPoint(buttonPushSound, Vector3.zero);
+	                AudioSource.PlayClipAtPoint(buttonPushSound, transform.position);
 
 	            if (action == Action.Close)
 	                door.GetComponentInChildren<DoorScript>().Close();

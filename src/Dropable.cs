@@ -23,11 +23,13 @@ public class Dropable : MonoBehaviour,IDropHandler{
     public int areaID;
 
     /// <summary>
-    /// Reparents the dragged item under this slot. If the slot already held an item, its removed
-    /// event fires before the new item's dropped event.
+    /// Reparents the dragged item under this slot. If the slot already held an item, the drop is
+    /// refused unless allowReplacement is set; then its removed event fires before the new item's
+    /// dropped event.
     /// </summary>
     public void OnDrop(PointerEventData eventData){
         if (Dragable.itemBeingDragged == null) return;
+        if (item != null && !allowReplacement) return;
         var rt = Dragable.itemBeingDragged.transform as RectTransform;
         rt.SetParent(transform);
         if(item!=null){

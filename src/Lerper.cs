@@ -43,6 +43,7 @@ public class Lerper : MonoBehaviour
 
         if (realTimeMode)
         {
+            StopCoroutine("RealTimeClockUpdate");
             StartCoroutine("RealTimeClockUpdate");
         }
     }
@@ -69,6 +70,7 @@ public class Lerper : MonoBehaviour
 
         if (realTimeMode)
         {
+            StopCoroutine("RealTimeClockUpdate");
             StartCoroutine("RealTimeClockUpdate");
         }
     }

@@ -75,6 +75,9 @@ public class LevelEditorUI : MonoBehaviour {
 		title.text = message;
 		input.text = string.Empty;
 
+		// A window shown again before a click answers only the newest prompt.
+		okButton.onClick.RemoveAllListeners ();
+		cancelButton.onClick.RemoveAllListeners ();
 		okButton.onClick.AddListener (() => 
 		{ 
 			// Either button strips the listeners from both buttons before the callback runs, so

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -227,13 +228,14 @@ public class LevelMap {
 			if (totem.id == 1) {
 				continue;
 			}
-			// prevTotem is never moved forward, so every path is measured from totem 1.
+			// Each path is measured from the totem before it.
 			List<MapPoint> path = ShortestPath(prevTotem.position, totem.position);
 			if (path == null || path.Count == 0) {
 				UnityEngine.Debug.LogError("Can't reach totem with id " + totem.id);
 				continue;
 			}
 			totem.direction = MovementDirection.DirectionBetweenPoints(path[path.Count-1], totem.position);
+			prevTotem = totem;
 		}
 	}
 
@@ -360,12 +362,12 @@ public class LevelMap {
 							bi.max = 4;
 						}
 						if (this.settings.ContainsKey("bosses_spawn_interval")) {
-							bi.spawnInterval = (float)Convert.ToDouble (this.settings ["bosses_spawn_interval"]);
+							bi.spawnInterval = (float)Convert.ToDouble (this.settings ["bosses_spawn_interval"], CultureInfo.InvariantCulture);
 						} else {
 							bi.spawnInterval = 4f;
 						}
 						if (this.settings.ContainsKey("bosses_speedup_delay")) {
-							bi.speedupDelay = (float)Convert.ToDouble (this.settings ["bosses_speedup_delay"]);
+							bi.speedupDelay = (float)Convert.ToDouble (this.settings ["bosses_speedup_delay"], CultureInfo.InvariantCulture);
 						} else {
 							bi.speedupDelay = 10f;
 						}
@@ -435,6 +437,8 @@ public class LevelMap {
 					current_params.Add (current_param);
 					current_param = string.Empty;
 					continue;
+				} else if (params_opened) {
+					continue;
 				} else if (obj_name != string.Empty) {
 					handler (obj_name, current_params, false);
 					obj_name = string.Empty;
@@ -500,7 +504,7 @@ public class LevelMap {
 		if (paramsdict.ContainsKey ("scale")) {
 			string tmp = paramsdict ["scale"];
 			if (tmp != null) {
-				scale = (float)Convert.ToDouble(tmp);
+				scale = (float)Convert.ToDouble(tmp, CultureInfo.InvariantCulture);
 			}
 		}
 		int floor = 0;

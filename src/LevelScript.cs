@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 
 public class LevelScript : MonoBehaviour, IUICameraAttachable
 {
@@ -1133,19 +1134,19 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 			monster.healingSpeed = (float)GameSettings.settings.healingSpeed;
 			
 		if (levelMap.settings.ContainsKey("monster_speed_1")) {
-			monster.speed_1_modifier = (float)Convert.ToDouble(levelMap.settings["monster_speed_1"]);
+			monster.speed_1_modifier = (float)Convert.ToDouble(levelMap.settings["monster_speed_1"], CultureInfo.InvariantCulture);
 		}
 
 		if (levelMap.settings.ContainsKey("monster_speed_2")) {
-			monster.speed_2_modifier = (float)Convert.ToDouble(levelMap.settings["monster_speed_2"]);
+			monster.speed_2_modifier = (float)Convert.ToDouble(levelMap.settings["monster_speed_2"], CultureInfo.InvariantCulture);
 		}
 
 		if (levelMap.settings.ContainsKey("monster_damage")) {
-			monster.speedDamage = (float)Convert.ToDouble(levelMap.settings["monster_damage"]);
+			monster.speedDamage = (float)Convert.ToDouble(levelMap.settings["monster_damage"], CultureInfo.InvariantCulture);
 		}
 		
 		if (levelMap.settings.ContainsKey("monster_heal_speed")) {
-			monster.healingSpeed = (float)Convert.ToDouble(levelMap.settings["monster_heal_speed"]);
+			monster.healingSpeed = (float)Convert.ToDouble(levelMap.settings["monster_heal_speed"], CultureInfo.InvariantCulture);
 		}
 	}
 	
@@ -1761,7 +1762,7 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 				} else {
 					if (Soomla.Store.StoreInventory.GetItemBalance("crystals") <= 0) {
 						var ttl = Localizer.LocalizedText("alert_not_enough_crystals_title");
-						var msg = Localizer.LocalizedText("alert_not_enough_crystals_title");
+						var msg = Localizer.LocalizedText("alert_not_enough_crystals_msg");
 						var bt1 = Localizer.LocalizedText("alert_not_enough_crystals_btn");
 						
 						DialogManager.Alert(ttl, msg, bt1, (dialogs.Dialog_Alert alert, int buttonIndex) => {
@@ -2383,7 +2384,7 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 			// if its shortest path to the player is missing or shorter than 6 steps, so a boss
 			// never appears right next to the player. If every try fails, no boss is spawned this
 			// round.
-			int index = UnityEngine.Random.Range(0, availableTiles.Count - 1);
+			int index = UnityEngine.Random.Range(0, availableTiles.Count);
 			Tile t = availableTiles[index];
 			
 			if (levelMap.constructions[t.mapPoint.x, t.mapPoint.y, t.mapPoint.floor] != null) {
@@ -2508,6 +2509,10 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 						neighbours.Add(new MapPoint(j, i, 0));
 					}
 				}
+			}
+			// No cells left to reach: the remaining coins are not dropped.
+			if (neighbours.Count == 0) {
+				break;
 			}
 			
 			foreach (var neighbour in neighbours) {

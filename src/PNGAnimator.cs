@@ -79,7 +79,8 @@ public class PNGAnimator : MonoBehaviour {
 	public void Resume() {
 		if (!playing) return;
 		if (!wasPaused) return;
-		// wasPaused is never cleared, so any later Resume can start another copy of the sequence.
+		// Cleared so a second Resume without a Pause starts no second copy of the sequence.
+		wasPaused = false;
 		StartCoroutine("PlaySequence");
 	}
 	

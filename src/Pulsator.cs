@@ -37,7 +37,11 @@ public class Pulsator : MonoBehaviour {
 
     public void Pulsate()
     {
-        initialScale = transform.localScale;
+        // A call during a pulse keeps the resting scale, not the enlarged one it is passing through.
+        if (!pulsating)
+        {
+            initialScale = transform.localScale;
+        }
 
         scaleFrom = initialScale;
         // Each axis is a multiplier on the starting scale, e.g. axes (1.2, 1.2, 1) on scale (2, 2,

@@ -6,6 +6,9 @@ public class Rotation : MonoBehaviour {
 
 	public bool initialRandomAngle = false;
 
+	// The angles are kept here, since Euler angles read back from the rotation fold at 90 degrees on X.
+	Vector3 angles;
+
 	void Awake()
 	{
 		// Stays disabled until visibility callbacks enable it, so off-screen objects do not spin.
@@ -40,18 +43,19 @@ public class Rotation : MonoBehaviour {
 			                                                       transform.localRotation.eulerAngles.y + randomY,
 			                                                       transform.localRotation.eulerAngles.z + randomZ));
 		}
-		
+		angles = transform.localRotation.eulerAngles;
 	}
 
 	void FixedUpdate(){
 		// Speed is in degrees per second; at 90 and a 0.02 s step the object turns 1.8 degrees
 		// each fixed step.
 		Vector3 newSpeed = Time.fixedDeltaTime * speed;
+		angles += newSpeed;
 		
 		transform.localRotation = Quaternion.Euler(new Vector3(
-            transform.localRotation.eulerAngles.x + newSpeed.x,
-            transform.localRotation.eulerAngles.y + newSpeed.y,
-            transform.localRotation.eulerAngles.z + newSpeed.z));
+            angles.x,
+            angles.y,
+            angles.z));
 
 	}
 

@@ -39,6 +39,9 @@ public class Shaker : MonoBehaviour {
         }
         else if (Shaking)
         {
+            // The shake ends on the captured pose.
+            transform.position = OriginalPos;
+            transform.rotation = OriginalRot;
             Shaking = false;
         }
     }

@@ -47,6 +47,7 @@ public class SuperCoolCamera : MonoBehaviour
     public void SwitchToClassicRunnerMode()
     {
         mode = GameMode.ClassicRunner;
+        switchingToIsometricMode = false;
         switchingToClassicMode = true;
         switchingToClassicModeStartTime = Time.fixedTime;
     }
@@ -180,10 +181,14 @@ public class SuperCoolCamera : MonoBehaviour
                 float mn = 1;
                 float mx = 1.6f;
                 float p = mn + (player.transform.position.y - 0.25f)*(mx - mn)/(2.5f);
-                // The lerp factor reaches 1 after 2 s, but this flag is never cleared here, so
-                // isometric mode keeps taking this branch.
+                // The lerp factor reaches 1 after 2 s, and then the plain isometric branch takes over.
                 transform.position = Vector3.Lerp(transform.position, new Vector3(playerPosition.x + this.dx * p, playerPosition.y + this.dy * p, playerPosition.z + this.dz * p), (Time.fixedTime - switchingToIsometricModeStartTime)/switchingToIsometricModeDuration);
                 transform.LookAt(playerPosition);
+
+                if (Time.fixedTime - switchingToIsometricModeStartTime > switchingToIsometricModeDuration)
+                {
+                    switchingToIsometricMode = false;
+                }
                 
                 return;
             }
@@ -251,8 +256,10 @@ public class SuperCoolCamera : MonoBehaviour
     }
 
     void OnPlayerEndSlidingDown(Player p) {
-        // Any slide end returns to the angled view, even when other slides are still counted.
+        // Only the end of the last counted slide returns to the angled view.
         slidesCount--;
+        if (slidesCount > 0)
+            return;
         switchingStartTime = Time.fixedTime;
         switchingToBackMode = false;
         switchingToNormalMode = true;

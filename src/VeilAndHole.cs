@@ -11,7 +11,7 @@ public class VeilAndHole: MonoBehaviour, ICanvasRaycastFilter {
 		public Vector2 center;
 	}
 
-	List<Hole> holes;
+	List<Hole> holes = new List<Hole>();
 	public Camera worldCamera;
 	public Color32 holeColor;
 	public Color32 veilColor;
@@ -39,8 +39,8 @@ public class VeilAndHole: MonoBehaviour, ICanvasRaycastFilter {
 	}
 	
 	/// <summary>
-	/// Rebuilds a screen-sized texture pixel by pixel; holes must not be null, so AddHole must come
-	/// before the first draw.
+	/// Rebuilds a screen-sized texture pixel by pixel; with no holes yet the whole screen is veiled.
+	/// The previous veil's sprite and texture are destroyed.
 	/// </summary>
 	private void DrawVeilAndHole () {
 		for (int i = 0; i < holes.Count; i++) {
@@ -79,6 +79,10 @@ public class VeilAndHole: MonoBehaviour, ICanvasRaycastFilter {
 		}
 		texture.Apply();
 		GetComponent<Image>().color = new Color32(255,255,255,255);
+		if (GetComponent<Image>().sprite != null) {
+			Destroy(GetComponent<Image>().sprite.texture);
+			Destroy(GetComponent<Image>().sprite);
+		}
 		GetComponent<Image>().sprite = Sprite.Create(texture, 
 		                    new Rect(0, 0, texture.width, texture.height), new Vector2 (0.5f, 0.5f));
 		GetComponent<Image>().type = Image.Type.Simple;

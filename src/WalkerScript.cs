@@ -204,12 +204,14 @@ public class WalkerScript : MapObject {
 	}
 
 	/// <summary>
-	/// Without animated, nothing changes, not even the direction.
+	/// Without animated, the walker snaps to the new direction.
 	/// </summary>
 	public void TurnLeft (bool animated = false) {
 		MovementDirection n = direction.CCW90();
 		if (animated) {
 			SetMovementDirection(n, -90);
+		} else {
+			SetMovementDirection(n);
 		}
 	}
 
@@ -217,6 +219,8 @@ public class WalkerScript : MapObject {
 		MovementDirection n = direction.CW90();
 		if (animated) {
 			SetMovementDirection(n, 90);
+		} else {
+			SetMovementDirection(n);
 		}
 	}
 
@@ -307,13 +311,13 @@ public class WalkerScript : MapObject {
 			}
 			Vector2 d = pos - tv;
 			float dd = d.magnitude;
-			// The thresholds go in order: center entered under 0.15, left at 0.1 or more, border
+			// The thresholds go in order: center entered under 0.15, left at 0.15 or more, border
 			// at 0.4 or more, once past the center.
 			if (!inCenter && dd >= 0.4f && passedCenter) {
 				ApproachToBorder();
 			} else if (!inCenter && dd < 0.15f && !passedCenter) {
 				EnterTileCenter();
-			} else if (inCenter && dd >= 0.1f) {
+			} else if (inCenter && dd >= 0.15f) {
 				LeaveTileCenter ();
 			}
 		}
@@ -346,6 +350,9 @@ public class WalkerScript : MapObject {
 	private void ApproachToBorder () {
 		exitingTile = true;
 		OnApproachedToBorder();
+		if (evApproachedToBorder != null) {
+			evApproachedToBorder(this);
+		}
 	}
 
 	private void EnterTileCenter () {

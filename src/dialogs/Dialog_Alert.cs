@@ -79,8 +79,8 @@ namespace dialogs {
 				_actionButton = _actionButtonCoins;
 			}
 			_actionButton.gameObject.SetActive(true);
-			// The listener is added on every call, so presenting the same instance twice makes one
-			// click close it twice.
+			// Cleared first, so presenting the same instance twice still closes it once per click.
+			_actionButton.onClick.RemoveAllListeners();
 			_actionButton.onClick.AddListener(() => {
 				CloseDialogWithButtonIndex (1);
 			});

@@ -62,8 +62,9 @@ namespace dialogs
 
             if (tutorialMode)
             {
-                // Restores the click that tutorial step 4 disabled, then ends the tutorial.
+                // Restores the clicks that tutorial step 4 disabled, then ends the tutorial.
                 boostItem.GetComponent<Button>().enabled = true;
+                boostItem.inventoryTraySlot.GetComponent<InventoryItemTraySlot>().boostInfoButton.enabled = true;
                 BoostTutorialFinish();
             }
         }
@@ -388,9 +389,12 @@ namespace dialogs
         var hiddenFireIconColor = initialFireIconColor;
         hiddenFireIconColor.a = 0;
 
-        // A new Lerper is added on every call; BoostTutorialFinish removes only the one
-        // GetComponent returns.
-        Lerper lerper = this.gameObject.AddComponent<Lerper>();
+        // A step 4 run again reuses the dialog's one Lerper, which BoostTutorialFinish removes.
+        Lerper lerper = this.GetComponent<Lerper>();
+        if (lerper == null)
+        {
+            lerper = this.gameObject.AddComponent<Lerper>();
+        }
 
         // Hidden until step1's first callback shows them.
         tutorialHand.gameObject.SetActive(false);

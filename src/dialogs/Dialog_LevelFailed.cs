@@ -124,11 +124,11 @@ namespace dialogs {
 				this.CreateTotemInstance(t);
 			}
 
-			// Phase one needs an active totem to point at; phase two is skipped when exactly one
+			// Phase one needs an active totem to point at; phase two is skipped unless more than one
 			// purchased totem exists.
 			if (this.help == HelpPhase.PhaseOne && this.lastActiveTotem == null) {
 				this.help = HelpPhase.None;
-			} else if (this.help == HelpPhase.PhaseTwo && purchasedCount == 1) {
+			} else if (this.help == HelpPhase.PhaseTwo && purchasedCount <= 1) {
 				this.help = HelpPhase.None;
 			}
 	
@@ -292,6 +292,8 @@ namespace dialogs {
 			base.DialogClosed ();
 
 			this.totems.Clear ();
+			this.lastActiveTotem = null;
+			this.lastPurchasedTotem = null;
 			foreach (var t in this.objects.Values) {
 				GameObject.DestroyObject (t);
 			}

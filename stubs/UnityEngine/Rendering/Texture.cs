@@ -30,10 +30,12 @@ namespace UnityEngine
 
 	public partial class Sprite : Object
 	{
-		// Nothing reads a sprite's texture, rect or pivot headless.
+		public Texture2D texture { get; private set; }
+
+		// Nothing reads a sprite's rect or pivot headless.
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{
-			return new Sprite();
+			return new Sprite { texture = texture };
 		}
 	}
 }
