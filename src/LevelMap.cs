@@ -81,8 +81,8 @@ public class LevelMap {
 			if (bosses.Value.total > 0) {
 				settingList [0] += "; bosses_total=" + bosses.Value.total;
 				settingList [0] += "; bosses_max=" + bosses.Value.max;
-				settingList [0] += "; bosses_spawn_interval=" + bosses.Value.spawnInterval;
-				settingList [0] += "; bosses_speedup_delay=" + bosses.Value.speedupDelay;
+				settingList [0] += "; bosses_spawn_interval=" + bosses.Value.spawnInterval.ToString(CultureInfo.InvariantCulture);
+				settingList [0] += "; bosses_speedup_delay=" + bosses.Value.speedupDelay.ToString(CultureInfo.InvariantCulture);
 				settingList [0] += "; bosses_coins_min=" + bosses.Value.coinsMin;
 				settingList [0] += "; bosses_coins_max=" + bosses.Value.coinsMax;
 			}

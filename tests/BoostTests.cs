@@ -59,6 +59,24 @@ public class BoostTests : GameTest {
 		Assert.Equal(2, InventoryScript.instance.GetBoost(Boost.Type.Fire).level);
 	}
 
+	/// <summary>The drag step of the tutorial, shown again after the boost's info was opened from
+	/// its slot and closed, ends for good once the boost is dragged to a slot: no hand any more.</summary>
+	[Fact]
+	public void TutorialDragStepShownTwiceEndsWhenTheBoostIsEquipped() {
+		Boot();
+		PlayLevel("1");
+		InventoryScript.instance.LevelBoostUp(Boost.Type.Fire);
+		InventoryScript.instance.LevelBoostUp(Boost.Type.Fire);
+		Do("click UI/Game/Top Panel/Inventory Button");
+		Assert.True(RunUntil(() => Opened(DialogManager.DialogType.Inventory) != null, 5));
+		Assert.True(RunUntil(() => Find(Inventory + "/Tutorial Hand").activeInHierarchy, 5));
+		Do("click " + FirstSlot + "/Background Icon");
+		Assert.True(RunUntil(() => Opened(DialogManager.DialogType.BoostLevelUp) != null, 5));
+		Do("click " + LevelUp + "/Close Button", "drag " + FirstSlot + "/Inventory Item(Clone) " + Inventory + "/Equipment Slot 0");
+		Assert.Equal(1, PlayerPrefs.GetInt("boost_tutorial_finished"));
+		Assert.False(RunUntil(() => Find(Inventory + "/Tutorial Hand").activeInHierarchy, 15));
+	}
+
 	[Fact]
 	public void LockedBoostCannotBeDraggedToASlot() {
 		Boot();

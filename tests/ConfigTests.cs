@@ -1,5 +1,9 @@
 // Jobs 2 (config: crystals gift, coin limits, update check) and 3 (localization), through the Preloader and Level.
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -62,6 +66,44 @@ public class ConfigTests : GameTest {
 		Boot();
 		Assert.Equal(applied ? 2 : 4, StartLevel0());
 		Assert.Equal(applied, File.Exists(UpdatedLevel));
+	}
+
+	/// <summary>A config server on this machine that serves the config folder; while dropLevels is set it
+	/// closes a request for levels.csv without any response, as a lost connection does.</summary>
+	volatile bool dropLevels = true;
+
+	string ServeOnLoopback(string folder) {
+		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		new Thread(() => {
+			while (true) {
+				using (TcpClient client = listener.AcceptTcpClient()) {
+					NetworkStream stream = client.GetStream();
+					string path = new StreamReader(stream).ReadLine().Split(' ')[1];
+					if (dropLevels && path.EndsWith("levels.csv")) continue;
+					byte[] body = File.ReadAllBytes(Path.Combine(folder, path.TrimStart('/')));
+					byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
+					stream.Write(head, 0, head.Length);
+					stream.Write(body, 0, body.Length);
+				}
+			}
+		}) { IsBackground = true }.Start();
+		return "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
+	}
+
+	/// <summary>An update whose levels list is lost on the way is not taken as applied: the next
+	/// check, once the server answers, applies it.</summary>
+	[Fact]
+	public void Config_UpdateLostOnTheWayIsAppliedAtTheNextCheck() {
+		Scenes.configUrl = ServeOnLoopback(new System.Uri(ConfigFolder("1.0", "1.1")).LocalPath);
+		Boot();
+		Engine.RunSeconds(1);
+		Assert.Equal("", PlayerPrefs.GetString("settings_latestUpdateVersion"));
+		Assert.False(File.Exists(UpdatedLevel));
+		dropLevels = false;
+		Engine.RunSeconds(600);
+		Assert.Equal("1.1", PlayerPrefs.GetString("settings_latestUpdateVersion"));
+		Assert.True(File.Exists(UpdatedLevel));
 	}
 
 	[Fact]

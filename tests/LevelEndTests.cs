@@ -173,6 +173,18 @@ public class LevelEndTests : LevelTest {
 		Assert.Equal(coinsAfter, Balance("currency_coins"));
 	}
 
+	/// <summary>With no path from start to exit the bar has no totems, so the second hint, which
+	/// points at a bought totem, is not shown.</summary>
+	[Fact]
+	public void WithoutTotemsTheFailureDialogShowsNoHint() {
+		StartLevel("1", "settings(levelID={0})\nstart(direction=right); tile_wood_1; totem_1(id=1),tile_wood_1,,exit; tile_wood_1,\n", null,
+			() => PlayerPrefs.SetInt("help_phase_one_passed", 1));
+		Assert.True(WaitShown("Dialog_LevelFailed"));
+		Assert.Empty(GameObject.Find(FailedBar.TrimEnd('/')).GetComponentsInChildren<Button>());
+		Assert.False(Shown("Dialog_LevelFailed").transform.Find("Window/Helping Text").gameObject.activeSelf);
+		Assert.Equal(0, PlayerPrefs.GetInt("help_phase_two_count"));
+	}
+
 	[Theory]
 	[InlineData(FallSheet, TutorialEventType.Turn)]
 	[InlineData(SpikesSheet, TutorialEventType.Spikes)]

@@ -34,7 +34,7 @@ public class LevelMapTests {
 	}
 
 	[Fact]
-	public void TotemsFaceAlongThePathFromTotemOneAndTotemOneIsRequiredWithoutBosses() {
+	public void TotemsFaceAlongThePathFromThePreviousTotemAndTotemOneIsRequiredWithoutBosses() {
 		LevelMap map = Sheet(
 			",,,tile_wood_1; totem_1(id=2)",
 			",,,tile_wood_1; totem_1(id=3)",
@@ -129,6 +129,24 @@ public class LevelMapTests {
 		Assert.IsType<DoorClosingButton>(b.constructions[2, 2, 0]);
 		Assert.True(((Coin)b.constructions[1, 3, 0]).bottom);
 		Assert.Equal(MovementDirection.Left, b.TutorialEventAtMapPoint(P(1, 2)).Value.swipeDirection);
+	}
+
+	/// <summary>A sheet's decimals have a dot in any culture: read as such and written back so.</summary>
+	[Fact]
+	public void DecimalsReadAndWriteWithADotInACommaCulture() {
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try {
+			LevelMap map = new LevelMap("settings(levelID=b; bosses_total=1; bosses_spawn_interval=2.5)\nstart(direction=right); tile_wood_1,tile_wood_1; palm(scale=0.5),exit; tile_wood_1");
+			Assert.Empty(map.errors);
+			Assert.Equal(2.5f, map.bosses.Value.spawnInterval);
+			Assert.Equal(0.5f, map.constructions[1, 0, 0].scale);
+			string csv = map.ConvertToCSV();
+			Assert.Contains("bosses_spawn_interval=2.5;", csv);
+			Assert.Contains("palm(scale=0.50)", csv);
+		} finally {
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	[Fact]

@@ -37,6 +37,10 @@ public class MonsterTests : GameTest {
 		MapPoint? heroTurn = null, monsterTurn = null;
 		player.evChangeDirection += (w, o, n) => heroTurn = w.mapPoint;
 		monster.evChangeDirection += (w, o, n) => { if (o != null && o != MovementDirection.None) monsterTurn = w.mapPoint; };
+		// Whatever its changing speed, the monster leaves a tile's centre only once past it.
+		float earliestLeave = 0f;
+		monster.evLeftTileCenter += w => earliestLeave = Mathf.Min(earliestLeave,
+			w.direction.x * (w.transform.position.x - w.mapPoint.x) + w.direction.y * (w.transform.position.z - w.mapPoint.y));
 
 		// The turn tutorial stops the run before the corner until the hero is swiped up.
 		Assert.True(RunUntil(() => Shown("Root/UI/Game/Tutorial/Text"), 10));
@@ -45,6 +49,7 @@ public class MonsterTests : GameTest {
 		Assert.Equal(heroTurn, monsterTurn);
 		Assert.Equal(MovementDirection.Up, monster.direction);
 		Assert.False(player.dead);
+		Assert.Equal(0f, earliestLeave);
 	}
 
 	[Fact]
@@ -114,16 +119,19 @@ public class MonsterTests : GameTest {
 		Assert.False(player.dead);
 	}
 
-	[Fact]
-	public void KillingTheLastBossClearsTheLevel() {
-		Player player = PlayOwnLevel("settings(levelID=1; bosses_total=1; bosses_max=1; bosses_spawn_interval=1; bosses_speedup_delay=30; bosses_coins_min=2; bosses_coins_max=3)\n"
+	/// <summary>The boss drops its coins on the free cells nearest to it, as many as there are.</summary>
+	[Theory]
+	[InlineData(2, 2)]
+	[InlineData(40, 11)]
+	public void KillingTheLastBossClearsTheLevel(int coins, int dropped) {
+		Player player = PlayOwnLevel("settings(levelID=1; bosses_total=1; bosses_max=1; bosses_spawn_interval=1; bosses_speedup_delay=30; bosses_coins_min=" + coins + "; bosses_coins_max=" + (coins + 1) + ")\n"
 			+ ",,,,,,boss,,,,,\n"
 			+ "tile_wood_1,tile_wood_1,tile_wood_1,tile_wood_1,tile_wood_1,tile_wood_1,start(direction=right); tile_wood_1,tile_wood_1,tile_wood_1,tile_wood_1,tile_wood_1,exit; tile_wood_1\n");
 		Assert.Equal(MovementDirection.Left, player.direction);
 		Do("swipe up-right");
 		Assert.True(RunUntil(() => Shown("Root/UI/Dialogs/Dialog_LevelCleared(Clone)"), 5));
 		Assert.Equal("1/1", Find(BossesPanel).GetComponent<UnityEngine.UI.Text>().text);
-		Assert.Equal(2, Find("Root/Constructions").GetComponentsInChildren<Mover>().Length);
+		Assert.Equal(dropped, Find("Root/Constructions").GetComponentsInChildren<Mover>().Length);
 		Assert.False(player.dead);
 		Assert.False(player.IsWalking());
 	}

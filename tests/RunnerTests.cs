@@ -146,6 +146,22 @@ public class RunnerTests : GameTest {
 		Assert.Equal(Lane.Middle, player.lane);
 	}
 
+	const string ModeSwitches = "start(direction=right); tile_wood_1; totem_1(id=1),tile_wood_1,tile_wood_1; mode(classic),tile_wood_1,tile_wood_1; mode(iso),tile_wood_1,"
+		+ "tile_wood_1; mode(classic),tile_wood_1,tile_wood_1,tile_wood_1,tile_wood_1,tile_wood_1,tile_wood_1; mode(iso),tile_wood_1,tile_wood_1,tile_wood_1,tile_wood_1,tile_wood_1,tile_wood_1,exit; tile_wood_1,";
+
+	/// <summary>Back in classic mode after a switch to isometric, the camera follows from behind
+	/// the hero, not from the isometric corner.</summary>
+	[Fact]
+	public void ClassicModeCameraFollowsFromBehindAfterAnIsometricSwitch() {
+		Play(ModeSwitches);
+		RunUntil(() => player.mapPoint.x == 10);
+		Transform cam = Camera.main.transform;
+		Assert.True(cam.position.x < player.transform.position.x - 3f);
+		Assert.True(Mathf.Abs(cam.position.z - player.transform.position.z) < 0.5f);
+		RunUntil(() => player.mapPoint.x == 16);
+		Assert.True(Mathf.Abs(cam.position.z - player.transform.position.z) > 3f);
+	}
+
 	/// <summary>Starts the given sheet as level 1 (a level file in persistent data wins over the
 	/// built-in one) from the Preloader, and waits for the hero's birth.</summary>
 	void Play(string sheet) {

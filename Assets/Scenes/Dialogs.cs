@@ -56,6 +56,8 @@ public static partial class Scenes {
 				GameObject slot = UI("Equipment Slot " + i, w);
 				Dropable drop = slot.AddComponent<Dropable>();
 				drop.areaID = i;
+				// A boost dropped on an equipped one takes its place; the other goes back to the tray.
+				drop.allowReplacement = true;
 				drop.onDragableItemDropped.AddPersistentListener(d.OnDragableItemDrop);
 				drop.onDragableItemRemoved.AddPersistentListener(d.OnDragableItemRemoved);
 				d.equipementSlots[i] = slot.GetComponent<RectTransform>();
