@@ -52,10 +52,7 @@ public class Rotation : MonoBehaviour {
 		Vector3 newSpeed = Time.fixedDeltaTime * speed;
 		angles += newSpeed;
 		
-		transform.localRotation = Quaternion.Euler(new Vector3(
-            angles.x,
-            angles.y,
-            angles.z));
+		transform.localRotation = Quaternion.Euler(angles);
 
 	}
 
