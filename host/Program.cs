@@ -229,7 +229,7 @@ public static class Program {
 		Console.WriteLine(s);
 	}
 
-	/// <summary>"prefs KEY int|float|string VALUE" sets a pref, e.g. to start a job from a given state.
+	/// <summary>"prefs KEY int|float|string VALUE" sets a pref, e.g. to start play from a given state.
 	/// The store's own keys are refused: balances come only from play and the store.</summary>
 	static void SetPref(string[] p) {
 		if (p[0].StartsWith("soomla.")) {

@@ -1,4 +1,4 @@
-// Job 9, boosts: unlock dialog, inventory tray, equip by drag and drop, tutorial, level-up with
+// Boosts: unlock dialog, inventory tray, equip by drag and drop, tutorial, level-up with
 // coins or an alert leading to the shop, boosts acting in play.
 using System.IO;
 using dialogs;

@@ -1,4 +1,4 @@
-// Jobs 1 (boot) and 15 (small scenes), through the Bootstrap, Preloader, Transition and small scenes.
+// Boot and the small scenes, through the Bootstrap, Preloader, Transition and small scenes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,7 +39,7 @@ public class BootTests : GameTest {
 	}
 
 	[Fact]
-	public void Job1_BootCachesBundlesThenModesOpenGameAndEditorWithFade() {
+	public void BootCachesBundlesThenModesOpenGameAndEditorWithFade() {
 		Open("Bootstrap");
 		List<string> progress = new List<string>();
 		Assert.True(RunUntil(() => {
@@ -99,7 +99,7 @@ public class BootTests : GameTest {
 	}
 
 	[Fact]
-	public void Job15_SmallScenes() {
+	public void SmallScenes() {
 		Open("Preloader");
 		Engine.RunFrames(2);
 		Open("MainSceneLoader");

@@ -1,4 +1,4 @@
-// Jobs 2 (config: crystals gift, coin limits, update check) and 3 (localization), through the Preloader and Level.
+// Config (crystals gift, coin limits, update check) and localization, through the Preloader and Level.
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -40,7 +40,7 @@ public class ConfigTests : GameTest {
 	}
 
 	[Fact]
-	public void Job2_FirstStartGivesCrystalsAndUpdateReplacesLevel() {
+	public void FirstStartGivesCrystalsAndUpdateReplacesLevel() {
 		Scenes.configUrl = ConfigFolder("1.0", "1.1");
 		Boot();
 		Assert.Equal(2, StartLevel0());
@@ -107,7 +107,7 @@ public class ConfigTests : GameTest {
 	}
 
 	[Fact]
-	public void Job3_LanguageTableFillsLabelsAndDialogs() {
+	public void LanguageTableFillsLabelsAndDialogs() {
 		Boot();
 		Assert.Equal("Игра", Find("Root/Canvas/Game Button/Text").GetComponent<Text>().text);
 		StartLevel0();

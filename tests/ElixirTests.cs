@@ -1,4 +1,4 @@
-// Job 10, the elixir: the found dialog at a level's start (drink / cancel) and the failure dialog's toggle.
+// The elixir: the found dialog at a level's start (drink / cancel) and the failure dialog's toggle.
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;

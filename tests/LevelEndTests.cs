@@ -1,4 +1,4 @@
-// Jobs 6 and 7, the end of a level: cleared (reward, coins, progress, rate-us, next / replay) and
+// The end of a level: cleared (reward, coins, progress, rate-us, next / replay) and
 // failed (the failure dialog's totems and how a restart from one is paid; the first level; tutorials).
 using System.Collections.Generic;
 using System.IO;

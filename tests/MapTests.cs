@@ -1,4 +1,4 @@
-// Job 4 (the map: opened levels, beams, scroll, rate-us, elixir gift, feedback, quit), through Bootstrap and the Map scene.
+// The map (opened levels, beams, scroll, rate-us, elixir gift, feedback, quit), through Bootstrap and the Map scene.
 using System;
 using ru.cyrifen.unity.notifications;
 using UnityEngine;
@@ -25,7 +25,7 @@ public class MapTests : GameTest {
 	}
 
 	[Fact]
-	public void Job4_MapOpensLevelsScrollsToLastPlayedAndStartsOne() {
+	public void MapOpensLevelsScrollsToLastPlayedAndStartsOne() {
 		OpenMap("2", "2");
 		Assert.True(Opened("0") && Opened("1") && Opened("2"));
 		Assert.False(Opened("3") || Opened("4"));

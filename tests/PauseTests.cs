@@ -1,4 +1,4 @@
-// Job 12, pause: the pause dialog, resuming after a 3 s count-down, home; the app going to the background.
+// Pause: the pause dialog, resuming after a 3 s count-down, home; the app going to the background.
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;

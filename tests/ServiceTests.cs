@@ -1,4 +1,4 @@
-// The services under the jobs: DialogManager's cache, window count and top panel; ConfigManager's
+// The game's services: DialogManager's cache, window count and top panel; ConfigManager's
 // coin limits table; Localizer's table.
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Job 11, the shop: crystal packs bought with coins, coin packs through the market (unpaid here,
+// The shop: crystal packs bought with coins, coin packs through the market (unpaid here,
 // and not to be minted through prefs), and the purchase result.
 using dialogs;
 using Soomla.Store;
