@@ -381,8 +381,8 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 				starter();
 			} else if (showElixirDialog) {
 				DialogManager.CreateDialog(DialogManager.DialogType.ElixirFound, dialog => {
-					dialog.GetComponent<dialogs.Dialog_Base>().evDialogClosed += (base_dialog) => {
-						if ((base_dialog as dialogs.Dialog_ElixirFound).shouldDrinkElixirResult) {
+					dialog.GetComponent<dialogs.Dialog_Base>().evDialogClosed += (closedDialog) => {
+						if ((closedDialog as dialogs.Dialog_ElixirFound).shouldDrinkElixirResult) {
 							player.DrinkElixir();
 							RAnalytics.SendCommonAction(GameSettings.settings.lastOpenedLevel, "DRINK_ELIXIR", levelMap.levelID);
 						}
@@ -784,27 +784,27 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 		}
 		
 		GameObject tileElement = null;
-		GameObject tile = null;
+		GameObject tilePrefab = null;
 		
 		if (floorTile.type == FloorTileType.Wood) {
-			tile = corner ? tilePrefabWoodCorner : tilePrefabWood;
+			tilePrefab = corner ? tilePrefabWoodCorner : tilePrefabWood;
 		} else if (floorTile.type == FloorTileType.Bamboo) {
-			tile = corner ? tilePrefabBambooCorner : tilePrefabBamboo;
+			tilePrefab = corner ? tilePrefabBambooCorner : tilePrefabBamboo;
 		} else if (floorTile.type == FloorTileType.MagicPlatform) {
-            tile = magicPlatformPrefab;
+            tilePrefab = magicPlatformPrefab;
 		} else if (floorTile.type == FloorTileType.Riff) {
-            tile = tilePrefabRiff;
+            tilePrefab = tilePrefabRiff;
         }
 		
 		
 
-        if (tile == null) {
+        if (tilePrefab == null) {
 			Debug.LogError("Unsupported tile type");
 		}
 
 		tilesCreated++;
 		// World position is x, floor × floorHeight, y. Map y becomes world z.
-		tileElement = Instantiate(tile, new Vector3(point.x, point.floor * floorHeight, point.y), Quaternion.identity) as GameObject;
+		tileElement = Instantiate(tilePrefab, new Vector3(point.x, point.floor * floorHeight, point.y), Quaternion.identity) as GameObject;
 		tileElement.transform.parent = floorContainer;
 		tileElement.transform.localRotation = rotation;
 		
@@ -831,10 +831,10 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 		var constructionsContainer = GameObject.Find("Constructions").transform;
 		constructions = new Transform[levelMap.size.width, levelMap.size.height, levelMap.size.floors];
 		
-		var doorScripts = new Dictionary<int, GameObject>();
-		var doorButtonScripts = new Dictionary<int, HashSet<GameObject>>();
-		var availableConstructions = new HashSet<Coin>();
-		var usedConstructions = new HashSet<MapPoint>(levelPrefs.savedAvailableCoinPlaceholders);
+		var doors = new Dictionary<int, GameObject>();
+		var doorButtons = new Dictionary<int, HashSet<GameObject>>();
+		var availableCoins = new HashSet<Coin>();
+		var coinPlaceholders = new HashSet<MapPoint>(levelPrefs.savedAvailableCoinPlaceholders);
 		
 		for (int f = 0; f < levelMap.size.floors; f++) {
 			for (int j = 0; j < levelMap.size.height; j++) {
@@ -844,7 +844,7 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 						continue;
 					}
 	
-					var mustAdjustY = false;
+					var hideFloorTile = false;
 					GameObject constructionPrefab = null;
 	
 					if (construction.type == ConstructionObject.ArchDecor) {
@@ -884,35 +884,35 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 						constructionPrefab = holePrefab;
 					} else if(construction.type == ConstructionObject.Spikes) {
 						constructionPrefab = spikesPrefab;
-						mustAdjustY = true;
+						hideFloorTile = true;
 					} else if(construction.type == ConstructionObject.RocksEntrance) {
 						constructionPrefab = rocksEntrancePrefab;
 					} else if (construction.type == ConstructionObject.Door) {
 						constructionPrefab = doorPrefab;
-						mustAdjustY = true;
+						hideFloorTile = true;
 					} else if (construction.type == ConstructionObject.DoorOpeningButton) {
 						constructionPrefab = doorOpeningButtonPrefab;
-						mustAdjustY = true;
+						hideFloorTile = true;
 					} else if (construction.type == ConstructionObject.DoorClosingButton) {
 						constructionPrefab = doorClosingButtonPrefab;
-						mustAdjustY = true;
+						hideFloorTile = true;
 					} else if (construction.type == ConstructionObject.Storm) {
 						constructionPrefab = stormPrefab;
 					} else if(construction.type == ConstructionObject.Coin) {
 						// Only coin cells listed in the saved placeholders become candidates. The
 						// coins themselves are spawned later from the shuffled list.
-						if (usedConstructions.Contains(construction.position)) { //spawn placeholders
+						if (coinPlaceholders.Contains(construction.position)) { //spawn placeholders
 							var coin = construction as Coin;
 							if (coin.bottom) {
 								// Bottom coins are lowered by 0.75 and their shadow is shifted to
 								// match.
 								coin.floorOffset = -0.75f; //-0.5f - 0.75f; magic number
 							}
-							availableConstructions.Add(coin);
+							availableCoins.Add(coin);
 						}
 					} else if(construction.type == ConstructionObject.Exit) {
 						constructionPrefab = exitPrefab;
-						mustAdjustY = true;
+						hideFloorTile = true;
 					} else if (construction.type == ConstructionObject.FishRed) {
                         constructionPrefab = fishRedPrefab;
                     } else if (construction.type == ConstructionObject.FishBlue)
@@ -937,21 +937,21 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 
 						if (construction.type == ConstructionObject.Door) {
 							var door = construction as Door;
-							doorScripts[door.id] = c;
+							doors[door.id] = c;
 							c.GetComponentInChildren<DoorScript>().initiallyOpened = !door.closed;
 						} else if (construction.type == ConstructionObject.DoorOpeningButton) {
 							var doorButton = construction as DoorOpeningButton;
-							if (!doorButtonScripts.ContainsKey(doorButton.doorId)) {
-								doorButtonScripts[doorButton.doorId] = new HashSet<GameObject>();
+							if (!doorButtons.ContainsKey(doorButton.doorId)) {
+								doorButtons[doorButton.doorId] = new HashSet<GameObject>();
 							}
-							doorButtonScripts[doorButton.doorId].Add(c);
+							doorButtons[doorButton.doorId].Add(c);
 						}
 						else if (construction.type == ConstructionObject.DoorClosingButton) {
 							var doorButton = construction as DoorClosingButton;
-							if (!doorButtonScripts.ContainsKey(doorButton.doorId)) {
-								doorButtonScripts[doorButton.doorId] = new HashSet<GameObject>();
+							if (!doorButtons.ContainsKey(doorButton.doorId)) {
+								doorButtons[doorButton.doorId] = new HashSet<GameObject>();
 							}
-							doorButtonScripts[doorButton.doorId].Add(c);
+							doorButtons[doorButton.doorId].Add(c);
 						}
 						else if (construction.type == ConstructionObject.Storm) {
 							var s = construction as Storm;
@@ -970,7 +970,7 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 						}
 						// The floor tile under doors, spikes, buttons and the exit is hidden;
 						// these prefabs are placed where that tile would be.
-						if (mustAdjustY) {
+						if (hideFloorTile) {
                             Tile tile = GetTileAtPosition(construction.position.x, construction.position.y, construction.position.floor);
 							if (tile != null) {
 								tile.gameObject.SetActive(false);
@@ -983,29 +983,29 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 		
 		// Buttons are linked to their door by id once all constructions exist. A button whose door
 		// id is missing stays unlinked.
-		foreach (var doorId in doorButtonScripts.Keys) {
-			if (doorScripts.ContainsKey(doorId)) {
-				var door = doorScripts[doorId];
-				foreach (var button in doorButtonScripts[doorId]) {
+		foreach (var doorId in doorButtons.Keys) {
+			if (doors.ContainsKey(doorId)) {
+				var door = doors[doorId];
+				foreach (var button in doorButtons[doorId]) {
 					button.GetComponent<DoorButtonScript>().door = door;
 				}
 			}
 		}
 		
-		var level = ConfigManager.instance.GetLevelCoinsLimits(levelMap.levelID);
+		var limits = ConfigManager.instance.GetLevelCoinsLimits(levelMap.levelID);
 		// Coins still available on this level are its capacity minus coins already banked. For
 		// example, capacity 20 with 15 gathered drops 5 coins; zero or a negative value drops
 		// none.
-		var coinDropCount = level.capacity - levelPrefs.totalNumberOfGatheredCoins;
+		var coinDropCount = limits.capacity - levelPrefs.totalNumberOfGatheredCoins;
 		
 		//spawn some available coins
 		if (coinDropCount > 0) {
 			System.Random rnd = new System.Random();
-			List<Coin> shuffledList = new List<Coin>(availableConstructions);
+			List<Coin> shuffledList = new List<Coin>(availableCoins);
 			// An in-place Fisher–Yates shuffle. Walking i down from Count to 2, slot i-1 is
 			// swapped with a random slot in [0, i-1]. Only the first coinDropCount entries are
 			// used afterwards, so the shuffle decides which placeholders get a coin.
-			for (int i = availableConstructions.Count; i > 1; i--)
+			for (int i = availableCoins.Count; i > 1; i--)
 			{
 				int j = rnd.Next(i);
 				// simple swap
@@ -1016,7 +1016,7 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 			
 			// This is capped by both the remaining allowance and the number of placeholders. With
 			// 5 allowed and only 3 placeholders, 3 coins are spawned.
-			for (int i = 0; i < coinDropCount && i < availableConstructions.Count; i++) {
+			for (int i = 0; i < coinDropCount && i < availableCoins.Count; i++) {
 				var coin = InstantiateConstruction(coinPrefab, shuffledList[i], constructionsContainer);
 				coin.transform.Find("Shadow").Translate(new Vector3(0, 0, shuffledList[i].floorOffset));
 			}
@@ -1197,25 +1197,25 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 		// This walks forward along the current heading until a tile is found whose neighbour in
 		// the pending direction is walkable; that is where the turn can happen. The search stops
 		// at the first unwalkable tile, and in that case no arrow is shown.
-		MapPoint? mp = null;
-		var ppt = p.mapPoint;
+		MapPoint? turnPoint = null;
+		var point = p.mapPoint;
 		while (true) {
-			if (levelMap.IsWalkablePoint(ppt.Next(direction, 1))) {
-				mp = ppt;
+			if (levelMap.IsWalkablePoint(point.Next(direction, 1))) {
+				turnPoint = point;
 				break;
 			}
-			ppt = ppt.Next(player.direction, 1);
-			if (!levelMap.IsWalkablePoint(ppt)) {
+			point = point.Next(player.direction, 1);
+			if (!levelMap.IsWalkablePoint(point)) {
 				break;
 			}
 		}
 		
-		if (mp == null) {
+		if (turnPoint == null) {
 			return;
 		}
 		
 		// The arrow is raised 0.22 above the tile centre so it draws over the floor.
-		pendingDirectionArrow.transform.position = MapPointToWorld(mp.Value) + new Vector3(0, 0.22f, 0);
+		pendingDirectionArrow.transform.position = MapPointToWorld(turnPoint.Value) + new Vector3(0, 0.22f, 0);
 		
 		var fxObject = pendingDirectionArrow.transform.Find("FX");
 		var fx = fxObject.GetComponent<ParticleSystem>();
@@ -1289,8 +1289,8 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 		// fires first.
 		levelStopped = true;
 
-		var constructionParticles = GetConstructionTransformAtPosition(p.mapPoint.x, p.mapPoint.y, p.mapPoint.floor);
-		foreach (var ps in constructionParticles.GetComponentsInChildren<ParticleSystem>()) {
+		var exitConstruction = GetConstructionTransformAtPosition(p.mapPoint.x, p.mapPoint.y, p.mapPoint.floor);
+		foreach (var ps in exitConstruction.GetComponentsInChildren<ParticleSystem>()) {
 			ps.Play();
 		}
 		
@@ -1313,11 +1313,11 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 		}
 
 		Progress gameProgress = GameSettings.settings.LoadGameProgress();
-		bool tutorial = gameProgress.IsFirstLevel(gameProgress.currentLevel);
+		bool firstLevel = gameProgress.IsFirstLevel(gameProgress.currentLevel);
 		DialogManager.CreateDialog(DialogManager.DialogType.LevelCleared, dialog => {
 			var c = dialog.GetComponent<dialogs.Dialog_LevelCleared>();
 			c.SetReward(gatheredUnsavedCoins);
-			c.tutorialMode = tutorial;
+			c.tutorialMode = firstLevel;
 			c.evLevelClearedDialog_NextLevel += OnLevelClearedNextLevelButton;
 			c.evLevelClearedDialog_RestartLevel += OnLevelClearedReplayButton;
 			DialogManager.PresentDialog(dialog, 1f);
@@ -1364,7 +1364,7 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 		StartLevel(levelMap.levelID);
 	}
 	
-	void OnPlayerAppliedBoost1344(Player p, Boost boost) {
+	void AnimateBoostAppliedIcon(Player p, Boost boost) {
 		var icon = GameObject.Find("BoostAppliedIcon");
 		var img = icon.GetComponent<Image>();
 		img.sprite = InventoryScript.instance.bigIcons[(int)boost.type];
@@ -1391,7 +1391,7 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 		}
 	}
 	
-	void DebugTiles(WalkerScript w) {
+	void DebugTilesRed(WalkerScript w) {
 		ctile = GetTileAtPosition(w.mapPoint.x, w.mapPoint.y, w.mapPoint.floor);
 		var r = ctile.GetComponentInChildren<MeshRenderer>();
 		if (r != null) {
@@ -1399,7 +1399,7 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 		}
 	}
 
-	void DebugTiles2(WalkerScript w) {
+	void DebugTilesGreen(WalkerScript w) {
 		ctile = GetTileAtPosition(w.mapPoint.x, w.mapPoint.y, w.mapPoint.floor);
 		var r = ctile.GetComponentInChildren<MeshRenderer>();
 		if (r != null) {
@@ -1407,7 +1407,7 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 		}
 	}
 
-	void DebugTiles3(WalkerScript w) {
+	void DebugTilesBlue(WalkerScript w) {
 		ctile = GetTileAtPosition(w.mapPoint.x, w.mapPoint.y, w.mapPoint.floor);
 		var r = ctile.GetComponentInChildren<MeshRenderer>();
 		if (r != null) {
@@ -1761,11 +1761,11 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 					});
 				} else {
 					if (Soomla.Store.StoreInventory.GetItemBalance("crystals") <= 0) {
-						var ttl = Localizer.LocalizedText("alert_not_enough_crystals_title");
+						var title = Localizer.LocalizedText("alert_not_enough_crystals_title");
 						var msg = Localizer.LocalizedText("alert_not_enough_crystals_msg");
-						var bt1 = Localizer.LocalizedText("alert_not_enough_crystals_btn");
+						var buttonTitle = Localizer.LocalizedText("alert_not_enough_crystals_btn");
 						
-						DialogManager.Alert(ttl, msg, bt1, (dialogs.Dialog_Alert alert, int buttonIndex) => {
+						DialogManager.Alert(title, msg, buttonTitle, (dialogs.Dialog_Alert alert, int buttonIndex) => {
 							if (buttonIndex == 1) {
 								DialogManager.PresentDialog(DialogManager.DialogType.Shop);
 							}
@@ -1849,9 +1849,9 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 	}
 	
 	void OnPlayerEnterTileCenter(WalkerScript w) {
-		var pp = player.mapPoint;
-		var tt = levelMap.floor[pp.x, pp.y, pp.floor];
-		if (tt == null || tt.type != FloorTileType.MagicPlatform) {
+		var point = player.mapPoint;
+		var floorTile = levelMap.floor[point.x, point.y, point.floor];
+		if (floorTile == null || floorTile.type != FloorTileType.MagicPlatform) {
 			return;
 		}
 		
@@ -1862,8 +1862,8 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 			monster.StopChasing();
 			
 			player.StopWalking();
-			var tile = GetTileAtPosition(pp.x, pp.y, pp.floor);
-			var platform = tt as MagicPlatform;
+			var tile = GetTileAtPosition(point.x, point.y, point.floor);
+			var platform = floorTile as MagicPlatform;
 			
 			var oldparent = player.transform.parent;
 			// The player is parented to the tile so it rides along. The original parent is
@@ -1914,8 +1914,8 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 		}
 
 		var contained = false;
-		foreach (var savepoint1 in levelPrefs.activeSavepoints) {
-			if (savepoint1.totemId == totem.id) {
+		foreach (var activeSavepoint in levelPrefs.activeSavepoints) {
+			if (activeSavepoint.totemId == totem.id) {
 				contained = true;
 				break;
 			}
@@ -2420,10 +2420,10 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 		};
 		boss.evMonsterBossBorn += (MonsterBoss obj) => {
 			var hiddenMonsterIndicatorO = Instantiate(hiddenMonsterIndicator, Vector3.zero, Quaternion.identity) as GameObject;
-			HiddenMosterIndicator ms = hiddenMonsterIndicatorO.GetComponent<HiddenMosterIndicator>();
-			ms.worldCamera = mainCamera; ms.uiCamera = uiCamera;
-			ms.monster = boss; ms.player = player;
-			ms.transform.SetParent(GameObject.Find("UI/Game").transform);
+			HiddenMosterIndicator indicator = hiddenMonsterIndicatorO.GetComponent<HiddenMosterIndicator>();
+			indicator.worldCamera = mainCamera; indicator.uiCamera = uiCamera;
+			indicator.monster = boss; indicator.player = player;
+			indicator.transform.SetParent(GameObject.Find("UI/Game").transform);
 			if (onBirth != null) {
 				onBirth(obj);
 			}
