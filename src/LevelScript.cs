@@ -173,8 +173,7 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 
 		// The editor flag is read and then deleted, so only the next level start is treated as
 		// launched from the editor.
-		int should_run_from_editor = PlayerPrefs.GetInt ("run_from_editor");
-		if (should_run_from_editor > 0) {
+		if (PlayerPrefs.GetInt ("run_from_editor") > 0) {
 			runFromEditor = true;
 			levelEditorMode = false;
 			
@@ -496,8 +495,7 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 			var totem = levelMap.totems[sp.totemId];
 			progressPanel.UpdateTotemState(totem.position, TotemState.Purchased);
 			
-			var totemObject = GetConstructionTransformAtPosition(totem.position.x, totem.position.y, totem.position.floor).GetComponent<TotemScript>();
-			totemObject.FireUp();
+			GetConstructionTransformAtPosition(totem.position.x, totem.position.y, totem.position.floor).GetComponent<TotemScript>().FireUp();
 		}
 	}
 	
@@ -509,8 +507,7 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 				// Progress is the fraction of the start-to-exit path already covered. For example,
 				// a 40-step path with 10 steps left gives (40 - 10) / 40 = 0.75. A null path
 				// leaves the bar unchanged.
-				var progress = (startToFinishDistance - path.Count) / (float)startToFinishDistance;
-				progressPanel.progress = progress;
+				progressPanel.progress = (startToFinishDistance - path.Count) / (float)startToFinishDistance;
 			}
 		}
 	}
@@ -1416,9 +1413,7 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 	}
 
 	void CreateMainCamera() {
-		GameObject o = mainCameraPrefab;
-		
-		var cameraO = Instantiate(o, o.transform.position, o.transform.rotation) as GameObject;
+		var cameraO = Instantiate(mainCameraPrefab, mainCameraPrefab.transform.position, mainCameraPrefab.transform.rotation) as GameObject;
 		cameraO.tag = "MainCamera";
 		
 		cameraO.transform.SetParent(GameObject.Find("Root").transform);
@@ -1515,7 +1510,7 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 		// The counter is at least 1 here, so the tutorial for the last failure reason is always
 		// considered. Any reason without its own case maps to the Turn tutorial.
 		if (failReasonCounter > 0) {
-			TutorialEventType? t = TutorialEventType.Turn;
+			TutorialEventType t = TutorialEventType.Turn;
 			if (lastFailReason == FailReason.CaughtByMonster) {
 				t = TutorialEventType.Puddle;
 			} else if (lastFailReason == FailReason.HitToArch) {
@@ -1530,8 +1525,8 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 			
 			// A tutorial already shown on this level is unblocked so it plays again on the next
 			// attempt. The streak then restarts.
-			if (levelPrefs.TutorialEventBlocked((TutorialEventType)t)) {
-				levelPrefs.UnblockTutorialEvent((TutorialEventType)t);
+			if (levelPrefs.TutorialEventBlocked(t)) {
+				levelPrefs.UnblockTutorialEvent(t);
 				failReasonCounter = 0;
 				GameSettings.settings.SaveLevelPreferences(levelPrefs, levelMap.levelID);
 			}
@@ -1604,7 +1599,7 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 
 		Progress gameProgress = GameSettings.settings.LoadGameProgress();
 		if (gameProgress.IsFirstLevel(gameProgress.currentLevel) && !levelEditorMode) {
-			Invoke("StartFromLastActivedTotem", 1.6f);
+			Invoke("StartFromLastActivedTotem", delay);
 		} else if (bosses != null) {
 			ShowInitializedLevelWithBossesFailedDialog(delay);
 		} else {
@@ -2251,7 +2246,7 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 		case Gesture.Tap:
 			if (currentTutorialEvent != null) {
 				var evt = (TutorialEvent)currentTutorialEvent;
-				if (evt.type == TutorialEventType.Jump || ((TutorialEvent)currentTutorialEvent).type == TutorialEventType.Spikes) {
+				if (evt.type == TutorialEventType.Jump || evt.type == TutorialEventType.Spikes) {
 					FinishHandlingTutorialEvent();
 				} else if (Time.timeScale < 1.0f) {
 					break;
@@ -2402,12 +2397,10 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 	}
 	
 	void SpawnBoss(MapPoint point, Action<MonsterBoss> onBirth, bool instantBirth = false) {
-		GameObject bossPrefab = monsterBossPrefab;
-		
-		var monsterO = Instantiate(bossPrefab, new Vector3(0, 
-		                                                      bossPrefab.transform.position.y, 
+		var monsterO = Instantiate(monsterBossPrefab, new Vector3(0, 
+		                                                      monsterBossPrefab.transform.position.y, 
 		                                                      0), 
-		                           bossPrefab.transform.rotation) as GameObject;
+		                           monsterBossPrefab.transform.rotation) as GameObject;
 		monsterO.transform.SetParent(GameObject.Find("Root").transform);
 		
 		var boss = monsterO.GetComponent<MonsterBoss>();
@@ -2489,9 +2482,7 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 		if (cnt == 0) {
 			return;
 		}
-		int[,] metrics;
-		MapSize size = levelMap.size;
-		metrics = new int[size.width, levelMap.size.height];
+		int[,] metrics = new int[levelMap.size.width, levelMap.size.height];
 		for (int i = 0; i < levelMap.size.height; i++) {
 			for (int j = 0; j < levelMap.size.width; j++) {
 				metrics[j, i] = -1;
