@@ -137,7 +137,7 @@ public class LevelMap {
 		this.gameModeSwitchEvents = new List<GameModeSwitchEvent>();
 		this.instructions = new List<Instruction>[this.size.width,this.size.height,this.size.floors];
 		this.bosses = null;
-		ProcessCVSLevelSettings (data [0, 0]);
+		ProcessCSVLevelSettings (data [0, 0]);
 		int emptyRows = 0;
 		// Blank rows at the top of the sheet are skipped until the first non-empty row. Their
 		// count is added back to y so that the layout keeps its distance from the bottom edge.
@@ -219,12 +219,11 @@ public class LevelMap {
 	/// leading into it.
 	/// </summary>
 	private void AdjustTotemsDirection() {
-		Totem t = totems[1];
-		t.direction = playerSpawnDirection;
-		Totem prevTotem = t;
+		Totem prevTotem = totems[1];
+		prevTotem.direction = playerSpawnDirection;
 		// SortedList orders the totems by id so that they are visited in ascending id order.
-		SortedList<int, Totem> l = new SortedList<int, Totem>(this.totems);
-		foreach (Totem totem in l.Values) {
+		SortedList<int, Totem> sortedTotems = new SortedList<int, Totem>(this.totems);
+		foreach (Totem totem in sortedTotems.Values) {
 			if (totem.id == 1) {
 				continue;
 			}
@@ -248,7 +247,7 @@ public class LevelMap {
 		this.gameModeSwitchEvents = new List<GameModeSwitchEvent>();
 		this.instructions = new List<Instruction>[this.size.width,this.size.height,this.size.floors];
 		this.bosses = null;
-		ProcessCVSLevelSettings (data [0, 0]);
+		ProcessCSVLevelSettings (data [0, 0]);
 		for (int row = 1; row < this.size.height+1; row++) {
 			for (int i = 0; i < this.size.width; i++) {			
 				int x = i;
@@ -330,7 +329,7 @@ public class LevelMap {
 		return f1.lane_id == f2.lane_id;
 	}
 
-	private void ProcessCVSLevelSettings(string data) {
+	private void ProcessCSVLevelSettings(string data) {
 		if (data == null || data == string.Empty) {
 			return;
 		}
@@ -502,15 +501,14 @@ public class LevelMap {
 		}
 		float scale = 1f;
 		if (paramsdict.ContainsKey ("scale")) {
-			string tmp = paramsdict ["scale"];
-			if (tmp != null) {
-				scale = (float)Convert.ToDouble(tmp, CultureInfo.InvariantCulture);
+			string scaleValue = paramsdict ["scale"];
+			if (scaleValue != null) {
+				scale = (float)Convert.ToDouble(scaleValue, CultureInfo.InvariantCulture);
 			}
 		}
 		int floor = 0;
 		if (paramsdict.ContainsKey ("floor")) {
-			string tmp = paramsdict ["floor"];
-			floor = Convert.ToInt16(tmp);
+			floor = Convert.ToInt16(paramsdict ["floor"]);
 		}
 		int hgroup = 0;
 		if (paramsdict.ContainsKey("hide_group")) {
@@ -844,13 +842,9 @@ public class LevelMap {
 	}
 	private void PutTutorialEvent(TutorialEventType eventType, MovementDirection swipeDirection, int stop, int x, int y, int floor) {
 		TutorialEvent evt = default(TutorialEvent);
-		MapPoint p = default(MapPoint);
-		p.x = x;
-		p.y = y;
-		p.floor = floor;
 		evt.type = eventType;
 		evt.swipeDirection = swipeDirection;
-		evt.position = p;
+		evt.position = new MapPoint(x, y, floor);
 		evt.stopDistance = stop;
 		this.tutorialEvents [x, y, floor] = evt;
 	}
@@ -931,9 +925,7 @@ public class LevelMap {
 			q = new MapPoint(p.x + (int)direction.x, p.y + (int)direction.y, 0);
 		}
 		if (!p.Equals (from)) {		
-			List<MapPoint> tmp = new List<MapPoint> ();
-			tmp.Add (p);
-			return tmp;
+			return new List<MapPoint> { p };
 		}
 		return null;
 	}
@@ -1048,30 +1040,30 @@ public class LevelMap {
 		// in the order left, up, right, down. If two neighbours qualify, the first one in that
 		// order wins, so equal-length paths always resolve the same way.
 		while (p != src) {
-			MapPoint temp = p.Next(MovementDirection.Left, 1);
+			MapPoint neighbour = p.Next(MovementDirection.Left, 1);
 			// IsWalkablePoint is checked before field is read, so neighbours off the grid never
 			// index past the array bounds.
-			if (IsWalkablePoint (temp) && field[temp.x, temp.y] == field[p.x, p.y]-1) {
-				path.Add (temp);
-				p = temp;
+			if (IsWalkablePoint (neighbour) && field[neighbour.x, neighbour.y] == field[p.x, p.y]-1) {
+				path.Add (neighbour);
+				p = neighbour;
 				continue;
 			}
-			temp = p.Next(MovementDirection.Up, 1);
-			if (IsWalkablePoint (temp) && field[temp.x, temp.y] == field[p.x, p.y]-1) {
-				path.Add (temp);
-				p = temp;
+			neighbour = p.Next(MovementDirection.Up, 1);
+			if (IsWalkablePoint (neighbour) && field[neighbour.x, neighbour.y] == field[p.x, p.y]-1) {
+				path.Add (neighbour);
+				p = neighbour;
 				continue;
 			}
-			temp = p.Next(MovementDirection.Right, 1);
-			if (IsWalkablePoint (temp) && field[temp.x, temp.y] == field[p.x, p.y]-1) {
-				path.Add (temp);
-				p = temp;
+			neighbour = p.Next(MovementDirection.Right, 1);
+			if (IsWalkablePoint (neighbour) && field[neighbour.x, neighbour.y] == field[p.x, p.y]-1) {
+				path.Add (neighbour);
+				p = neighbour;
 				continue;
 			}
-			temp = p.Next(MovementDirection.Down, 1);
-			if (IsWalkablePoint (temp) && field[temp.x, temp.y] == field[p.x, p.y]-1) {
-				path.Add (temp);
-				p = temp;
+			neighbour = p.Next(MovementDirection.Down, 1);
+			if (IsWalkablePoint (neighbour) && field[neighbour.x, neighbour.y] == field[p.x, p.y]-1) {
+				path.Add (neighbour);
+				p = neighbour;
 				continue;
 			}
 		}
@@ -1093,40 +1085,40 @@ public class LevelMap {
 		}
 		List<MapPoint> newPoints = new List<MapPoint>();
 		foreach (MapPoint p in points) {
-			MapPoint temp = p.Next(MovementDirection.Left, 1);
-			if (IsWalkablePoint(temp) && field[temp.x, temp.y] == -1) {
-				field [temp.x, temp.y] = d;
+			MapPoint neighbour = p.Next(MovementDirection.Left, 1);
+			if (IsWalkablePoint(neighbour) && field[neighbour.x, neighbour.y] == -1) {
+				field [neighbour.x, neighbour.y] = d;
 				// Stops as soon as dst is labelled, so cells beyond that distance stay at -1. The
 				// reconstruction in ShortestPath only reads labels smaller than dst's, so it does
 				// not need them.
-				if (temp == dst) {
+				if (neighbour == dst) {
 					return;
 				}
-				newPoints.Add (temp);
+				newPoints.Add (neighbour);
 			}
-			temp = p.Next(MovementDirection.Up, 1);
-			if (IsWalkablePoint(temp) && field[temp.x, temp.y] == -1) {
-				field [temp.x, temp.y] = d;
-				if (temp == dst) {
+			neighbour = p.Next(MovementDirection.Up, 1);
+			if (IsWalkablePoint(neighbour) && field[neighbour.x, neighbour.y] == -1) {
+				field [neighbour.x, neighbour.y] = d;
+				if (neighbour == dst) {
 					return;
 				}
-				newPoints.Add (temp);
+				newPoints.Add (neighbour);
 			}
-			temp = p.Next(MovementDirection.Right, 1);
-			if (IsWalkablePoint(temp) && field[temp.x, temp.y] == -1) {
-				field [temp.x, temp.y] = d;
-				if (temp == dst) {
+			neighbour = p.Next(MovementDirection.Right, 1);
+			if (IsWalkablePoint(neighbour) && field[neighbour.x, neighbour.y] == -1) {
+				field [neighbour.x, neighbour.y] = d;
+				if (neighbour == dst) {
 					return;
 				}
-				newPoints.Add (temp);
+				newPoints.Add (neighbour);
 			}
-			temp = p.Next(MovementDirection.Down, 1);
-			if (IsWalkablePoint(temp) && field[temp.x, temp.y] == -1) {
-				field [temp.x, temp.y] = d;
-				if (temp == dst) {
+			neighbour = p.Next(MovementDirection.Down, 1);
+			if (IsWalkablePoint(neighbour) && field[neighbour.x, neighbour.y] == -1) {
+				field [neighbour.x, neighbour.y] = d;
+				if (neighbour == dst) {
 					return;
 				}
-				newPoints.Add (temp);
+				newPoints.Add (neighbour);
 			}
 		}
 		SpreadLeeWaves (field, newPoints, dst, d + 1);
