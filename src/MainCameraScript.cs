@@ -4,8 +4,7 @@ public class MainCameraScript : MonoBehaviour
 {
     public Transform objectToFollow;
     /// <summary>
-    /// Fixed offset from the player for the angled view; these are shadowed by the locals of the
-    /// same name in SyncWithPlayer.
+    /// Fixed offset from the player for the angled view.
     /// </summary>
     private float dx = -3.57f;
     private float dz = -3.75f;
@@ -73,9 +72,9 @@ public class MainCameraScript : MonoBehaviour
                 }
                 // Ground-plane coordinates packed as (x, z) in a Vector2; the y of the result is
                 // world z.
-                Vector2 flatCameraPosition = new Vector3(objectToFollow.transform.position.x, objectToFollow.transform.position.z, 0);
+                Vector2 flatPlayerPosition = new Vector3(objectToFollow.transform.position.x, objectToFollow.transform.position.z, 0);
                 Vector2 flatPlayerDirection = new Vector3(objectToFollow.transform.forward.x, objectToFollow.transform.forward.z, 0);
-                Vector2 newCamPos = flatCameraPosition - dist*flatPlayerDirection;
+                Vector2 newCamPos = flatPlayerPosition - dist*flatPlayerDirection;
 
                 Vector3 pathEndPos = new Vector3(newCamPos.x, objectToFollow.transform.position.y + 0.5f, newCamPos.y);
                 if (pathPercentage < 1)
@@ -131,14 +130,14 @@ public class MainCameraScript : MonoBehaviour
             if (prevPosition == objectToFollow.transform.position)
                 return;
 
-            float dx = playerPosition.x - prevPosition.x;
-            float dz = playerPosition.z - prevPosition.z;
+            float moveX = playerPosition.x - prevPosition.x;
+            float moveZ = playerPosition.z - prevPosition.z;
 
             // Drift is built up along the dominant axis of movement, in the opposite direction to
             // it, and the other axis eases back toward 0.
-            if (Mathf.Abs(dx) > Mathf.Abs(dz))
+            if (Mathf.Abs(moveX) > Mathf.Abs(moveZ))
             {
-                if (dx < 0)
+                if (moveX < 0)
                 {
                     ddx += speed * Time.fixedDeltaTime;
                     if (ddx > 2)
@@ -174,7 +173,7 @@ public class MainCameraScript : MonoBehaviour
             }
             else
             {
-                if (dz < 0)
+                if (moveZ < 0)
                 {
                     // The z drift grows at half the rate, set by zcoeff, and is capped at ±1
                     // rather than ±2.
@@ -228,8 +227,8 @@ public class MainCameraScript : MonoBehaviour
     {
         float dist = 10;
 
-        Vector3 flatCameraPosition = new Vector3(objectToFollow.transform.position.x, objectToFollow.transform.position.z, 0);
-        Vector3 newCamPos = flatCameraPosition - dist*objectToFollow.transform.forward;
+        Vector3 flatPlayerPosition = new Vector3(objectToFollow.transform.position.x, objectToFollow.transform.position.z, 0);
+        Vector3 newCamPos = flatPlayerPosition - dist*objectToFollow.transform.forward;
 
 
 

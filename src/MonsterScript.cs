@@ -96,9 +96,9 @@ public abstract class MonsterBase : WalkerScript
 		
 		
 		// Don't restart chasing in case the game is over
-		Player pcsr = GetChasingStrategy().GetPrey() as Player;
-		// A prey that is not a Player leaves pcsr null, and then chasing always restarts.
-		if (pcsr == null || !pcsr.dead) {
+		Player preyPlayer = GetChasingStrategy().GetPrey() as Player;
+		// A prey that is not a Player leaves preyPlayer null, and then chasing always restarts.
+		if (preyPlayer == null || !preyPlayer.dead) {
 			StartChasing();
 		}
 	}
@@ -132,7 +132,7 @@ public abstract class MonsterBase : WalkerScript
 		}
 		// Scheduled actions below run 0.8 seconds later, while the effect still plays, so the
 		// monster appears inside the particles.
-		GameObject fx = Instantiate(birthFXPrefab, transform.position + new Vector3(-0, 0.5f, 0), birthFXPrefab.transform.rotation) as GameObject;
+		GameObject fx = Instantiate(birthFXPrefab, transform.position + new Vector3(0, 0.5f, 0), birthFXPrefab.transform.rotation) as GameObject;
 		fx.transform.parent = transform;
 		foreach (ParticleSystem ps in fx.GetComponentsInChildren<ParticleSystem>()) {
 			ps.playbackSpeed = 2.5f;
@@ -314,10 +314,9 @@ public class Monster : MonsterBase, IFireballHitHandler {
 	private Obstacle FindNextObstacle(int maxDistance) {
 		int i = 0;
 		MapPoint tmpMP = mapPoint;
-		MovementDirection tmpDirection = direction;
 		LevelScript level = GameObject.FindGameObjectWithTag("Level").GetComponent<LevelScript>();
 		while (i <= maxDistance) {
-			MapPoint ntp = LevelScript.levelMap.GetNextWalkablePoint(tmpMP, tmpDirection);
+			MapPoint ntp = LevelScript.levelMap.GetNextWalkablePoint(tmpMP, direction);
 			if (tmpMP == ntp) {
 				return null; // Can't get any further
 			}
@@ -495,9 +494,9 @@ public class Monster : MonsterBase, IFireballHitHandler {
 			blinkingAnimatedTexture.AnimateTexture();
 			// Blends the catch parameter from its current value to 1, and sets exactly 1 on the
 			// final callback.
-			catchingBlendTreeLerper.Lerp(new Vector3(GetComponent<Animator>().GetFloat("catch"), 0, 0), new Vector3(1, 0, 0), 3, delegate(Vector3 arg1, bool arg2) {
-				if (arg2) GetComponent<Animator>().SetFloat("catch", 1);
-				else GetComponent<Animator>().SetFloat("catch", arg1.x);
+			catchingBlendTreeLerper.Lerp(new Vector3(GetComponent<Animator>().GetFloat("catch"), 0, 0), new Vector3(1, 0, 0), 3, delegate(Vector3 value, bool finished) {
+				if (finished) GetComponent<Animator>().SetFloat("catch", 1);
+				else GetComponent<Animator>().SetFloat("catch", value.x);
 			});
 			Puddle p = other.gameObject.GetComponent<Puddle>();
 			// ShrinkAndDestory is the name as declared; a puddle without the component is still
@@ -562,9 +561,9 @@ public class MonsterBoss : MonsterBase, IFireballHitHandler {
 	private void SpeedUp() {
 		size = MonsterSize.Large;
 		speedModifier = 1.5f;
-		catchingBlendTreeLerper.Lerp(new Vector3(GetComponent<Animator>().GetFloat("catch"), 0, 0), new Vector3(1, 0, 0), 3, delegate(Vector3 arg1, bool arg2) {
-			if (arg2) GetComponent<Animator>().SetFloat("catch", 1);
-			else GetComponent<Animator>().SetFloat("catch", arg1.x);
+		catchingBlendTreeLerper.Lerp(new Vector3(GetComponent<Animator>().GetFloat("catch"), 0, 0), new Vector3(1, 0, 0), 3, delegate(Vector3 value, bool finished) {
+			if (finished) GetComponent<Animator>().SetFloat("catch", 1);
+			else GetComponent<Animator>().SetFloat("catch", value.x);
 		});
 	}
 	
@@ -575,8 +574,8 @@ public class MonsterBoss : MonsterBase, IFireballHitHandler {
 	
 	public bool DealWithFireballHit(Fireball fb) {
 		// Uses the strategy field directly, so it throws if GetChasingStrategy was never called.
-		Player pcsr = strategy.GetPrey() as Player;
-		if (pcsr != null && pcsr.dead) {
+		Player preyPlayer = strategy.GetPrey() as Player;
+		if (preyPlayer != null && preyPlayer.dead) {
 			// FB KILL
 			return true;
 		}

@@ -29,7 +29,7 @@ public class PathIterator : IEnumerator<MapPoint>, IEnumerable {
     }
 
     public IEnumerator GetEnumerator() {
-        return (IEnumerator)this;
+        return this;
     }
 
     public bool MoveNext() {

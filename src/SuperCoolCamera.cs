@@ -102,9 +102,9 @@ public class SuperCoolCamera : MonoBehaviour
                 }
                 // Ground-plane coordinates packed as (x, z), with the same exact-axis distance
                 // flip as above.
-                Vector2 flatCameraPosition = new Vector3(player.transform.position.x, player.transform.position.z, 0);
+                Vector2 flatPlayerPosition = new Vector3(player.transform.position.x, player.transform.position.z, 0);
                 Vector2 flatPlayerDirection = new Vector3(player.transform.forward.x, player.transform.forward.z, 0);
-                Vector2 newCamPos = flatCameraPosition - dist * flatPlayerDirection;
+                Vector2 newCamPos = flatPlayerPosition - dist * flatPlayerDirection;
 
                 Vector3 pathEndPos = new Vector3(newCamPos.x, player.transform.position.y + 0.5f, newCamPos.y);
                 if (pathPercentage < 1)
@@ -230,8 +230,8 @@ public class SuperCoolCamera : MonoBehaviour
     {
         float dist = 10;
 
-        Vector3 flatCameraPosition = new Vector3(player.transform.position.x, player.transform.position.z, 0);
-        Vector3 newCamPos = flatCameraPosition - dist * player.transform.forward;
+        Vector3 flatPlayerPosition = new Vector3(player.transform.position.x, player.transform.position.z, 0);
+        Vector3 newCamPos = flatPlayerPosition - dist * player.transform.forward;
 
 
 

@@ -253,26 +253,25 @@ public class WalkerScript : MapObject {
 		} else if (moving && changingLane) {
 			Vector3 deltaChangingLane = laneChangeEndPos - laneChangeStartPos;
 			deltaChangingLane.y = 0;
-			float readMovingDistance;
-			float moveMovingDistance;
+			float forwardDistance;
+			float sidewaysDistance;
 			if (direction == MovementDirection.Up || direction == MovementDirection.Down) {
-				readMovingDistance = Mathf.Abs(deltaChangingLane.z);
-				moveMovingDistance = Mathf.Abs(deltaChangingLane.x);
+				forwardDistance = Mathf.Abs(deltaChangingLane.z);
+				sidewaysDistance = Mathf.Abs(deltaChangingLane.x);
 				deltaChangingLane.z = 0;
 			} else {
-				readMovingDistance = Mathf.Abs (deltaChangingLane.x);
-				moveMovingDistance = Mathf.Abs(deltaChangingLane.z);
+				forwardDistance = Mathf.Abs (deltaChangingLane.x);
+				sidewaysDistance = Mathf.Abs(deltaChangingLane.z);
 				deltaChangingLane.x = 0;
 			}
 			// The sideways speed is scaled so both axes finish together. A 1-unit sideways move
 			// over 2 units forward at speed 0.5 gives a sideways speed of 0.25.
-			float sideWalkSpeed = moveMovingDistance * GetSpeed() / readMovingDistance;
+			float sideWalkSpeed = sidewaysDistance * GetSpeed() / forwardDistance;
 			Vector3 laneVector = sideWalkSpeed * (new Vector3(deltaChangingLane.x, 0, deltaChangingLane.z)).normalized;
 			Vector3 directionVector = GetSpeed() * (new Vector3(direction.x, 0, direction.y)).normalized;
 			Vector3 delta = (laneVector + directionVector) * Time.fixedDeltaTime;
 			transform.Translate(delta.x, 0, delta.z, Space.World);
-			Vector3 position = transform.position;
-			Vector2 posvec = new Vector2(position.x, transform.position.z);
+			Vector2 posvec = new Vector2(transform.position.x, transform.position.z);
 			Vector2 tilevec = LevelScript.MapPointTo2DWorld(laneChangeEndPoint);
 			float d = (posvec - tilevec).magnitude;
 			if (d < 0.25f) {
