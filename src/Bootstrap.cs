@@ -127,9 +127,9 @@ public class Bootstrap : MonoBehaviour {
 	/// Each bundle takes an equal share of the bar; for example bundle 2 of 7 at 50% gives (2 +
 	/// 0.5) / 7, about 35.71%.
 	/// </summary>
-	void UpdateProgress(int numberOfLoadedBundler, int totalBundles, float currentBundleProgress) {
+	void UpdateProgress(int numberOfLoadedBundles, int totalBundles, float currentBundleProgress) {
 		float bundlePortion = 1.0f/totalBundles;
-		float totalPercents = numberOfLoadedBundler*bundlePortion + currentBundleProgress * bundlePortion;
+		float totalPercents = numberOfLoadedBundles*bundlePortion + currentBundleProgress * bundlePortion;
 		progressText.text = ((totalPercents * 100.0f).ToString("0.00"))+"%";
 		progressFiller.fillAmount = totalPercents;
 	}

@@ -203,10 +203,10 @@ public class ConfigManager : MonoBehaviour
 
 		if(latestUpdateVersion != null && latestUpdateVersion != string.Empty)
 		{
-			Version lastv = new Version(latestUpdateVersion);
-			Version updtv = new Version(update);
+			Version lastVersion = new Version(latestUpdateVersion);
+			Version updateVersion = new Version(update);
 
-			if(updtv > lastv)
+			if(updateVersion > lastVersion)
 			{
 				yield return StartCoroutine(ApplyLatestUpdate(update));
 			}

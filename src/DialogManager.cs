@@ -194,44 +194,44 @@ public class DialogManager : MonoBehaviour, IUICameraAttachable
         // already cached.
         if (ScenesTransitionScript.use_bundles)
         {
-            var dialoqRequest = AssetBundleManager.LoadAssetAsync("prefabs/dialogs", assetName, typeof (GameObject));
-            yield return dialoqRequest;
-            source = dialoqRequest.GetAsset<GameObject>();
+            var dialogRequest = AssetBundleManager.LoadAssetAsync("prefabs/dialogs", assetName, typeof (GameObject));
+            yield return dialogRequest;
+            source = dialogRequest.GetAsset<GameObject>();
         }
 
-        GameObject instance = null;
+        GameObject dialogInstance = null;
         try
         {
             // Checked again because another request for the same type may have cached it while
             // this one waited on the bundle.
-            instance = createdDialogs[dtype];
+            dialogInstance = createdDialogs[dtype];
         }
         catch (KeyNotFoundException)
         {
-            instance = Instantiate(source, Vector3.zero, Quaternion.identity) as GameObject;
+            dialogInstance = Instantiate(source, Vector3.zero, Quaternion.identity) as GameObject;
 
-            instance.transform.SetParent(this.transform, false);
-            instance.SetActive(false);
+            dialogInstance.transform.SetParent(this.transform, false);
+            dialogInstance.SetActive(false);
 
             // Zero offsets stretch the dialog to fill its parent's rect.
-            var rectTransformInstance = instance.transform as RectTransform;
+            var rectTransformInstance = dialogInstance.transform as RectTransform;
             rectTransformInstance.localScale = Vector3.one;
             rectTransformInstance.offsetMin = Vector2.zero;
             rectTransformInstance.offsetMax = Vector2.zero;
             rectTransformInstance.localPosition = Vector3.zero;
 
             // The type must be set before DialogCreated so the dialog can rely on it there.
-            instance.GetComponent<Dialog_Base>().dialogType = dtype;
-            instance.GetComponent<Dialog_Base>().DialogCreated();
+            dialogInstance.GetComponent<Dialog_Base>().dialogType = dtype;
+            dialogInstance.GetComponent<Dialog_Base>().DialogCreated();
             if (dtype != DialogType.Alert)
             {
-                createdDialogs[dtype] = instance;
+                createdDialogs[dtype] = dialogInstance;
             }
         }
         finally
         {
             // Runs even when instantiation throws, in which case the handler receives null.
-            handler.Invoke(instance);
+            handler.Invoke(dialogInstance);
         }
     }
 
@@ -253,9 +253,9 @@ public class DialogManager : MonoBehaviour, IUICameraAttachable
 	        return;
 	    }
 
-	    var dialogAlert = dialog.GetComponent<Dialog_Alert>() != null;
+	    var isAlert = dialog.GetComponent<Dialog_Alert>() != null;
 
-		if(!dialogAlert)
+		if(!isAlert)
 		{
 		    // A second present of an already open type only reactivates it, leaving the count and
 		    // callbacks untouched.
@@ -352,9 +352,7 @@ public class DialogManager : MonoBehaviour, IUICameraAttachable
 
     public static Dialog_Base GetOpenedDialog(DialogType dt)
     {
-        Dialog_Base dialog = null;
-        dialog = instance.openedDialogs.Find(x => x.dialogType == dt);
-        return dialog;
+        return instance.openedDialogs.Find(x => x.dialogType == dt);
     }
 
     #region alert

@@ -218,19 +218,19 @@ public class InventoryScript : MonoBehaviour {
         _boosts = null;
         SaveInventory();
 		
-		string boost = "BOOST_UP_FIRE";
+		string action = "BOOST_UP_FIRE";
         if (bt == Boost.Type.Coal) {
-            boost = "BOOST_UP_COAL";
+            action = "BOOST_UP_COAL";
         }
         else if (bt == Boost.Type.Ice) {
-            boost = "BOOST_UP_ICE";
+            action = "BOOST_UP_ICE";
         }
         else if (bt == Boost.Type.Shaman) {
-            boost = "BOOST_UP_SHAMAN";
+            action = "BOOST_UP_SHAMAN";
         }
 		
 		string price = (StoreInfo.GetItemByItemId(Shop.GetBoostLevelUpId(b.level)) as PurchasableVirtualItem).PurchaseType.GetPrice();
-		RAnalytics.SendCommonAction(GameSettings.settings.lastOpenedLevel, boost,
+		RAnalytics.SendCommonAction(GameSettings.settings.lastOpenedLevel, action,
 			b.level.ToString(), -System.Convert.ToInt32(price), string.Empty);
         boostLevelUpEvent.Invoke(b.type, b.level);
     }
@@ -266,7 +266,7 @@ public class InventoryScript : MonoBehaviour {
         }
         return null;
     }
-    private static Boost BoostUnlockedAtLevel1(string levelId) {
+    private static Boost BoostUnlockedAtEarlyLevel(string levelId) {
         if ("2" == levelId) {
             return instance.GetBoost(Boost.Type.Fire);
         } else if ("3" == levelId) {

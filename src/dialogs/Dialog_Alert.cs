@@ -35,7 +35,7 @@ namespace dialogs {
 			set { 
 				_actionButtonText = value;
 				if (_actionButton != null) {
-					((UnityEngine.UI.Text)_actionButton.transform.Find ("Text").GetComponent<UnityEngine.UI.Text> ()).text = _actionButtonText;
+					_actionButton.transform.Find ("Text").GetComponent<UnityEngine.UI.Text> ().text = _actionButtonText;
 					_actionButton.gameObject.SetActive(!string.IsNullOrEmpty(_actionButtonText));
 				}
 			}

@@ -64,9 +64,9 @@ namespace dialogs
 			else
 			{
 				buttonLevelUp.interactable = true;
-				// The bar assumes nine levels: level 3 gives 3 * (1/9), about a third full; a full
+				// The bar has Boost.MaxLevel steps: level 3 of nine gives 3 * (1/9), about a third full; a full
 				// bar is drawn only in the max-level branch above.
-				filler.fillAmount = boost.level * (1.0f / 9);
+				filler.fillAmount = boost.level * (1.0f / Boost.MaxLevel);
 				
 				buttonLevelUp.transform.FindChild("Disabled").GetComponent<Text>().enabled = false;
 				buttonLevelUp.transform.FindChild("Price").GetComponent<Text>().enabled = true;

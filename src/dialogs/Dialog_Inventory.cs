@@ -14,7 +14,7 @@ namespace dialogs
     {
         //This will be associated with the GUI item in order for Dragable script to work correctly
         public GameObject inventoryItemPrefab;
-        //This will be associated with the GUI item in order for var to work correctly
+        //This will be associated with the GUI item in order for InventoryItemTraySlot script to work correctly
         public GameObject inventoryItemSlotPrefab;
         /// <summary>
         /// Set this after unlocking an item. Dialog will check if was actually unlocked and show an animation
@@ -51,10 +51,10 @@ namespace dialogs
         /// Called when an item is dropped on an equipment slot; it moves the item and saves the
         /// equipped state under the slot's area id.
         /// </summary>
-        public void OnDragableItemDrop(GameObject i, Dropable slot)
+        public void OnDragableItemDrop(GameObject item, Dropable slot)
         {
             //There should only be a boost here.
-            var boostItem = i.GetComponent<InventoryItem>();
+            var boostItem = item.GetComponent<InventoryItem>();
 
             boostItem.DropToEquippedInventorySlot(slot.transform as RectTransform);
 
@@ -69,13 +69,13 @@ namespace dialogs
             }
         }
 
-        public void OnDragableItemRemoved(GameObject i, Dropable slot)
+        public void OnDragableItemRemoved(GameObject item, Dropable slot)
         {
             // While closing dialog do nothing
             if (closing) return;
 			
 			// Step 1. Reset the item.
-			InventoryItem boostItem = i.GetComponent<InventoryItem>();
+			InventoryItem boostItem = item.GetComponent<InventoryItem>();
 			boostItem.MoveToTraySlot(false);
 			
 			// Step 2. Save the Inventory change.
@@ -154,8 +154,8 @@ namespace dialogs
                 var slot = Instantiate(inventoryItemSlotPrefab, Vector3.zero, Quaternion.identity) as GameObject; // add empty slot
                 AddInventoryItemSlot(slot);
 
-                GameObject n = Instantiate(inventoryItemPrefab, Vector3.zero, Quaternion.identity) as GameObject; // add item on slot
-                var item = n.GetComponent<InventoryItem>();
+                GameObject itemObject = Instantiate(inventoryItemPrefab, Vector3.zero, Quaternion.identity) as GameObject; // add item on slot
+                var item = itemObject.GetComponent<InventoryItem>();
                 item.boost = boost;
                 item.inventoryTraySlot = slot.transform as RectTransform;
 
@@ -288,11 +288,11 @@ namespace dialogs
         if (tutorialMode)
         {
             // Setup the action
-            // First slot
-            var firstIndex = (RectTransform)this.slots.transform.GetChild(0);
-            // First item in first slot
-            RectTransform draggableTick = (RectTransform)firstIndex.transform.GetChild(0);
-            InventoryItem item = draggableTick.gameObject.GetComponent<InventoryItemTraySlot>().item;
+            // First row
+            var firstRow = (RectTransform)this.slots.transform.GetChild(0);
+            // First slot in the first row
+            RectTransform firstSlot = (RectTransform)firstRow.transform.GetChild(0);
+            InventoryItem item = firstSlot.gameObject.GetComponent<InventoryItemTraySlot>().item;
 
             // Stops the tutorial setup when the first slot has no item.
             if (item == null)
@@ -345,11 +345,11 @@ namespace dialogs
             fromDialog.evDialogClosed -= BoostTutorialStep_4;
         }
 
-        // First slot
-        var firstIndex = (RectTransform)slots.transform.GetChild(0);
-        // First item in first slot
-        RectTransform draggableTick = (RectTransform)firstIndex.transform.GetChild(0);
-        var inventoryItemTraySlot = draggableTick.gameObject.GetComponent<InventoryItemTraySlot>();
+        // First row
+        var firstRow = (RectTransform)slots.transform.GetChild(0);
+        // First slot in the first row
+        RectTransform firstSlot = (RectTransform)firstRow.transform.GetChild(0);
+        var inventoryItemTraySlot = firstSlot.gameObject.GetComponent<InventoryItemTraySlot>();
         InventoryItem dragableInventoryItem = inventoryItemTraySlot.item;
 
         // It can be dragable now. Panel to elixir slot.
@@ -363,7 +363,7 @@ namespace dialogs
         // Enable the target slot to interaction.
         RectTransform elixirSlot = equipementSlots[0];
 
-        raycastBlocker.allowedItems = new GameObject[] { draggableTick.gameObject, elixirSlot.gameObject };
+        raycastBlocker.allowedItems = new GameObject[] { firstSlot.gameObject, elixirSlot.gameObject };
 
         tutorialHand.gameObject.SetActive(true);
 
@@ -513,19 +513,19 @@ namespace dialogs
     private void AddInventoryItemSlot(GameObject slot)
         {
             // Find any free slot
-            var index = slots.transform.GetChild(0);
-            if (index.childCount >= slotsInRow)
+            var row = slots.transform.GetChild(0);
+            if (row.childCount >= slotsInRow)
             {
-                index = slots.transform.GetChild(1);
-                if (index.childCount >= slotsInRow)
+                row = slots.transform.GetChild(1);
+                if (row.childCount >= slotsInRow)
                 {
-                    index = null;
+                    row = null;
                 }
             }
 
-            if (index != null)
+            if (row != null)
             {
-                slot.transform.SetParent(index);
+                slot.transform.SetParent(row);
                 slot.transform.localScale = Vector3.one;
                 slot.transform.localPosition = Vector3.zero;
             }

@@ -59,12 +59,12 @@ namespace dialogs {
 			this.progressFillerImageRef.fillAmount = progress;
 		}
 
-		public void AddTotem (float pbpos, MapPoint point, TotemState tstate)
+		public void AddTotem (float position, MapPoint point, TotemState state)
 		{
 			this.totems.Add(new Totem {
-					progressBarPosition = pbpos,
+					progressBarPosition = position,
 					mapPosition = point,
-					totemState = tstate
+					totemState = state
 				});
 		}
 
@@ -157,9 +157,9 @@ namespace dialogs {
 				this.helpingTextRef.gameObject.SetActive (true);
 				this.helpingTextRef.text = Localizer.LocalizedText ("dlg_level_failed_hint_phase_2");
 				this.helpingImageRef.gameObject.SetActive (true);
-				var purchasedPRect = this.objects[this.lastPurchasedTotem.mapPosition].transform as RectTransform;
+				var lastPurchasedRect = this.objects[this.lastPurchasedTotem.mapPosition].transform as RectTransform;
 				var hiPos = this.helpingImageRef.position;
-				hiPos.x = purchasedPRect.position.x;
+				hiPos.x = lastPurchasedRect.position.x;
 				this.helpingImageRef.position = hiPos;
 
 				// Counted only when the hint is actually shown; after three showings DialogCreated

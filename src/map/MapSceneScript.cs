@@ -42,7 +42,7 @@ namespace map
 
             var myCamera = GameObject.FindGameObjectWithTag("UI Camera").GetComponent<Camera>();
 
-            (this as IUICameraAttachable).AttachUICamera(myCamera);
+            AttachUICamera(myCamera);
 
             // Clears any elixir chosen for the previous level run.
             LevelScript.startWithElixir = null;
@@ -145,9 +145,9 @@ namespace map
             {
                 DialogManager.CreateAlert(Localizer.LocalizedText("alert_rate_us_title"), Localizer.LocalizedText("alert_rate_us_msg"), Localizer.LocalizedText("alert_rate_us_btn"), (dialog) =>
                 {
-                    var boy = dialog.GetComponent<Dialog_Alert>();
-                    boy.hidesTopPanel = true;
-                    boy.alertCloseHandler = (a, buttonIndex) =>
+                    var alert = dialog.GetComponent<Dialog_Alert>();
+                    alert.hidesTopPanel = true;
+                    alert.alertCloseHandler = (a, buttonIndex) =>
                     {
                         // Button index 1 opens the store and marks the prompt as done; any other
                         // choice resets it to NONE.
@@ -179,10 +179,10 @@ namespace map
 
                 DialogManager.CreateAlert(Localizer.LocalizedText("alert_elixir_found_title"), null, Localizer.LocalizedText("alert_elixir_found_btn"), (dialog) =>
                 {
-                    var boy = dialog.GetComponent<Dialog_Alert>();
-                    boy.hidesTopPanel = true;
-                    boy.hideCloseButton = true;
-                    boy.icon = elixirIcon;
+                    var alert = dialog.GetComponent<Dialog_Alert>();
+                    alert.hidesTopPanel = true;
+                    alert.hideCloseButton = true;
+                    alert.icon = elixirIcon;
                     DialogManager.PresentDialog(dialog);
                 });
             }
@@ -242,8 +242,8 @@ namespace map
             string s = WWW.EscapeURL(Localizer.LocalizedText("feedback_subject") + " [" + SystemInfo.deviceUniqueIdentifier);
             // EscapeURL encodes spaces as "+", which mail clients keep literally, so they are
             // replaced with "%20".
-            string index = "mailto:support@feedback.example?subject=" + s.Replace("+", "%20") + " ]";
-            Application.OpenURL(index);
+            string url = "mailto:support@feedback.example?subject=" + s.Replace("+", "%20") + " ]";
+            Application.OpenURL(url);
         }
     }
 }
