@@ -85,9 +85,9 @@ public class BoostApplicationPanelScript : MonoBehaviour {
         currentAnimation.GetComponent<PNGAnimator>().Play();
 
         animationLerper.Lerp(Vector3.zero, Vector3.one, 5.0f, true, 0.35f, 
-            delegate(Vector3 arg1, bool arg2) {
-                currentAnimation.transform.localScale = arg1;
-                if (arg2) {
+            delegate(Vector3 scale, bool finished) {
+                currentAnimation.transform.localScale = scale;
+                if (finished) {
                     // On completion the next queued animation starts straight away, and the
                     // background is only hidden once the queue is empty.
                     Destroy(currentAnimation);
@@ -110,12 +110,12 @@ public class BoostApplicationPanelScript : MonoBehaviour {
         stripeLerper.Stop();
         stripeImage.gameObject.SetActive(true);
         stripeLerper.Lerp(Vector3.zero, new Vector3(0xff, 0xff, 0xff), 5.0f, true, 0.25f, 
-            delegate(Vector3 arg1, bool arg2) {
+            delegate(Vector3 value, bool finished) {
                 // Only the x component is used, giving a grey whose alpha equals its brightness, 0
                 // to 255.
-                stripeImage.color = new Color32((byte)arg1.x, (byte)arg1.x, (byte)arg1.x, (byte)arg1.x);
+                stripeImage.color = new Color32((byte)value.x, (byte)value.x, (byte)value.x, (byte)value.x);
                     
-                if (arg2) {
+                if (finished) {
                     stripeImage.gameObject.SetActive(false);
                 }
             }

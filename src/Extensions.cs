@@ -5,13 +5,13 @@ public static class Extensions {
 	public static void DestroyAllChildren(this Transform t)
     {
         // Children are collected first so the hierarchy is not changed while it is enumerated.
-        var childed = new List<GameObject>();
+        var children = new List<GameObject>();
         foreach(Transform child in t)
         {
-            childed.Add(child.gameObject);
+            children.Add(child.gameObject);
         }
 
-        childed.ForEach(child=>
+        children.ForEach(child=>
         {
             // Destruction is deferred to the end of the frame, so the children still appear under
             // t until then.

@@ -3,9 +3,9 @@ using UnityEngine;
 public class LevelFailedSceneScript : MonoBehaviour {
     void OnGUI()
     {
-        Vector2 pivot = new Vector2(3f, 3f);
-        Vector2 vec = new Vector2(Screen.width / 2, Screen.height / 2);
-        GUIUtility.ScaleAroundPivot(pivot, vec);
+        Vector2 scale = new Vector2(3f, 3f);
+        Vector2 pivot = new Vector2(Screen.width / 2, Screen.height / 2);
+        GUIUtility.ScaleAroundPivot(scale, pivot);
 
         GUI.BeginGroup(new Rect(Screen.width / 2 - 50, Screen.height / 2 - 50, 200, 200));
         GUI.Box(new Rect(0, 0, 150, 150), "Level failed");

@@ -44,8 +44,8 @@ public class ScenesTransitionScript : MonoBehaviour
         fader.gameObject.SetActive(true);
         // The next steps run from fader callbacks: fading out starts loading, unfading destroys
         // this object.
-        fader.evFaderDidFade += new System.Action<Fader>(this.OnFaderDidFade);
-        fader.evFaderDidUnfade += new System.Action<Fader>(this.OnFaderDidUnfade);
+        fader.evFaderDidFade += OnFaderDidFade;
+        fader.evFaderDidUnfade += OnFaderDidUnfade;
        
         fader.Fade();
 

@@ -17,7 +17,7 @@ public class VeilAndHole: MonoBehaviour, ICanvasRaycastFilter {
 	public Color32 veilColor;
 
 	void Start () {
-		flag = false;
+		veilDrawn = false;
 		GetComponent<Image>().sprite = null;
 		// Fully transparent until the first OnGUI draws the veil texture.
 		GetComponent<Image>().color = new Color32(255, 255, 255, 0);
@@ -52,7 +52,7 @@ public class VeilAndHole: MonoBehaviour, ICanvasRaycastFilter {
 		Texture2D texture = new Texture2D(Screen.width, Screen.height);
 		for (int x = 0; x < texture.width; x ++) { 
 			for (int y = 0; y < texture.height; y ++) {
-				bool f = false;
+				bool inHole = false;
 				for (int i = 0; i < holes.Count; i++) {
 					Hole hole = holes[i];
 					float d = Mathf.Sqrt(Mathf.Pow(x - hole.center.x, 2)
@@ -62,17 +62,17 @@ public class VeilAndHole: MonoBehaviour, ICanvasRaycastFilter {
 					// 49 are holeColor, 49 to 51 are blended, and 50 gives the halfway mix.
 					if (d < hole.radius - 0.5f * step) {
 						texture.SetPixel(x, y, holeColor);
-						f = true;
+						inHole = true;
 						// The first hole that covers a pixel wins, so overlapping holes don't
 						// blend together.
 						break;
 					} else if (d <= hole.radius + 0.5f * step) {
 						texture.SetPixel(x, y, Color32.Lerp (holeColor, veilColor, (d - hole.radius + 0.5f * step) / step));
-						f = true;
+						inHole = true;
 						break;
 					}
 				}
-				if (!f) {
+				if (!inHole) {
 					texture.SetPixel(x, y, veilColor);
 				}
 			}
@@ -98,22 +98,22 @@ public class VeilAndHole: MonoBehaviour, ICanvasRaycastFilter {
 		Texture2D texture = new Texture2D(Screen.width, Screen.height);
 		for (int x = 0; x < texture.width; x ++) { 
 			for (int y = 0; y < texture.height; y ++) {
-				bool f = false;
+				bool inHole = false;
 				for (int i = 0; i < holes.Count; i++) {
 					Hole hole = holes[i];
 					float r = Mathf.Sqrt(Mathf.Pow(x - hole.center.x, 2) + Mathf.Pow(y - hole.center.y, 2));
 					float step = 2f;
 					if (r < hole.radius - 0.5f * step) {
 						texture.SetPixel(x, y, holeColor);
-						f = true;
+						inHole = true;
 						break;
 					} else if (r <= hole.radius + 0.5f * step) {
 						texture.SetPixel(x, y, Color32.Lerp (holeColor, veilColor, (r - hole.radius + 0.5f * step) / step));
-						f = true;
+						inHole = true;
 						break;
 					}
 				}
-				if (!f) {
+				if (!inHole) {
 					texture.SetPixel (x, y, veilColor);
 				}
 			}
@@ -126,17 +126,17 @@ public class VeilAndHole: MonoBehaviour, ICanvasRaycastFilter {
 		GetComponent<Image>().preserveAspect = true;
 	}
 
-	private bool flag;
+	private bool veilDrawn;
 	public void Redraw () {
-		flag = false;
+		veilDrawn = false;
 	}
 	/// <summary>
 	/// Draws only once until Redraw clears the flag; the texture build is far too costly to run
 	/// every GUI event.
 	/// </summary>
 	public void OnGUI () {
-		if (!flag) {
-			flag = true;
+		if (!veilDrawn) {
+			veilDrawn = true;
 			DrawVeilAndHole();
 		}
 	}
@@ -151,8 +151,8 @@ public class VeilAndHole: MonoBehaviour, ICanvasRaycastFilter {
 		}
 		for (int i = 0; i < holes.Count; i++) {
 			Hole hole = holes[i];
-			float l = Mathf.Sqrt(Mathf.Pow(sp.x - hole.center.x, 2) + Mathf.Pow(sp.y - hole.center.y, 2));
-			if (l < hole.radius) {
+			float distance = Mathf.Sqrt(Mathf.Pow(sp.x - hole.center.x, 2) + Mathf.Pow(sp.y - hole.center.y, 2));
+			if (distance < hole.radius) {
 				return false;
 			}
 		}
