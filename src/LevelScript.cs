@@ -335,7 +335,7 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 				// The boss cut scene plays on the first three boss-level starts in this session;
 				// the counter is static. After that, bosses spawn at once.
 				if (bossCutSceneLaunchCount >= 3) {
-					StartCoroutine(SpawnBossMonsters((MonsterBoss monster) => {
+					StartCoroutine(SpawnBossMonsters((MonsterBoss firstBoss) => {
 						player.WalkTo(playerSpawnDirection.opposite());
 					}));
 				} else {
@@ -1260,7 +1260,7 @@ public class LevelScript : MonoBehaviour, IUICameraAttachable
 		mainCamera.GetComponent<SuperCoolCamera>().LaunchBossCutSceneAnimation();
 		yield return new WaitForSeconds(4.5f);
 		yield return StartCoroutine(mainBoss.GetComponent<MainBoss>().StartPlayingAnimationsSequence());
-		yield return StartCoroutine(SpawnBossMonsters((MonsterBoss monster) => {
+		yield return StartCoroutine(SpawnBossMonsters((MonsterBoss firstBoss) => {
 			player.WalkTo(levelMap.playerSpawnDirection.opposite());
 		}, true));
 	}
