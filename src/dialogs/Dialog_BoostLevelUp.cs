@@ -64,8 +64,8 @@ namespace dialogs
 			else
 			{
 				buttonLevelUp.interactable = true;
-				// The bar has Boost.MaxLevel steps: level 3 of nine gives 3 * (1/9), about a third full; a full
-				// bar is drawn only in the max-level branch above.
+				// The bar has Boost.MaxLevel (nine) steps: level 3 gives 3 * (1/9), about a third full;
+				// a full bar is drawn only in the max-level branch above.
 				filler.fillAmount = boost.level * (1.0f / Boost.MaxLevel);
 				
 				buttonLevelUp.transform.FindChild("Disabled").GetComponent<Text>().enabled = false;
